@@ -1,0 +1,400 @@
+using System;
+using System.IO;
+
+namespace MPPDataLayer
+{
+public class TaskRecord : IRecord, IComparable
+	// tsGhid - Task Record - TBkndTask.
+	{
+		// External fields.
+		int l_ID;
+		int l_UniqueID;
+		string l_Name = "";
+		string l_Notes = "";
+		DateTime l_Start;
+		DateTime l_Finish;
+		DateTime l_EarlyStart;
+		DateTime l_EarlyFinish;
+		int l_Duration;
+		int l_Milestone;
+		int l_OutlineNumber;
+		byte[] l_OutlineCode;
+		short l_OutlineLevel;
+		byte[] l_ResourceGroup;
+		int l_HyperlinkResourceId;
+		short l_PercentWorkComplete; 
+		int l_Count;
+		int l_Offset;
+		int l_Length;
+		short l_Mode;
+		short l_Flag;
+		byte[] l_psetRawUnused;
+		DateTime l_BaselineStart;
+		DateTime l_BaselineFinish;
+		DateTime l_ActualStart;
+		DateTime l_ActualFinish;
+		DateTime l_StampTime;
+		DateTime l_LateFinish;
+		DateTime l_LateStart;
+		DateTime l_ConstraintDate;
+		short l_ConstraintType;
+		short l_Stop;
+		short l_Resume;
+		short l_ResumeValid;
+		byte[] l_psetRawUnused23A;
+		DateTime l_Deadline;
+		byte[] l_psetRawUnused23C;
+		DateTime l_Hyperlink;
+		DateTime l_HyperlinkAddress2;
+		byte[] l_psetRawUnused23E;
+		int l_RelationLists;
+		DateTime l_CreateDate;
+		double l_ActualCost;
+		double l_ActualOverTimeCost;
+		double l_ActualWork;
+		double l_ACWP;
+		double l_RegularWork;
+		double l_RemainingCost;
+		double l_RemainingOvertimeCost;
+		double l_RemainingOvertimeWork;
+		double l_RemainingWork;
+		double l_EstimatedWork;
+		double l_ACTUALOVERTIMEWORK;
+		// Internal fields.
+		bool l_IsNull = false;
+
+		// Constructor.
+		internal TaskRecord()
+		{
+		}
+
+		// Read data from an MS Project file.
+		public void Read(Stream istrm)
+		{
+			// The reader is not disposed, so the caller's stream stays open and positioned just
+			// past this record.
+			BinaryReader reader = new BinaryReader(istrm);
+			// Fields are read strictly in declaration order from a fixed little-endian layout;
+			// reordering, removing or resizing any read shifts every later field.
+			l_ID = reader.ReadInt32();
+			l_UniqueID = reader.ReadInt32();
+			// Each date is two consecutive Int16 values read left to right, so the first argument
+			// is always the earlier one in the stream.
+			l_Start = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_Finish = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_EarlyStart = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_EarlyFinish = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_Duration = reader.ReadInt32();
+			l_Milestone = reader.ReadInt32();
+			l_OutlineNumber = reader.ReadInt32();
+			l_OutlineCode = reader.ReadBytes(4);
+			l_OutlineLevel = reader.ReadInt16();
+			l_ResourceGroup = reader.ReadBytes(18);
+			l_HyperlinkResourceId = reader.ReadInt32();
+			l_PercentWorkComplete = reader.ReadInt16();
+			l_Count = reader.ReadInt32();
+			l_Offset = reader.ReadInt32();
+			l_Length = reader.ReadInt32();
+			l_Mode = reader.ReadInt16();
+			l_Flag = reader.ReadInt16();
+			// Skipped bytes are kept only to hold the layout in step; their length must not
+			// change.
+			l_psetRawUnused = reader.ReadBytes(6);
+			l_BaselineStart = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_BaselineFinish = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_ActualStart = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_ActualFinish = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_StampTime = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_LateFinish = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_LateStart = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_ConstraintDate = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_ConstraintType = reader.ReadInt16();
+			l_Stop = reader.ReadInt16();
+			l_Resume = reader.ReadInt16();
+			l_ResumeValid = reader.ReadInt16();
+			l_psetRawUnused23A = reader.ReadBytes(2);
+			l_Deadline = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_psetRawUnused23C = reader.ReadBytes(14);
+			l_Hyperlink = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_HyperlinkAddress2 = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			l_psetRawUnused23E = reader.ReadBytes(4);
+			l_RelationLists = reader.ReadInt32();
+			l_CreateDate = MppDateHelper.ToDateTime(reader.ReadInt16(), reader.ReadInt16());
+			// Eleven 8-byte doubles close the record, 88 bytes in all after the creation date.
+			l_ActualCost = reader.ReadDouble();
+			l_ActualOverTimeCost = reader.ReadDouble();
+			l_ActualWork = reader.ReadDouble();
+			l_ACWP = reader.ReadDouble();
+			l_RegularWork = reader.ReadDouble();
+			l_RemainingCost = reader.ReadDouble();
+			l_RemainingOvertimeCost = reader.ReadDouble();
+			l_RemainingOvertimeWork = reader.ReadDouble();
+			l_RemainingWork = reader.ReadDouble();
+			l_EstimatedWork = reader.ReadDouble();
+			l_ACTUALOVERTIMEWORK = reader.ReadDouble();
+			}
+
+		public void ReadFlags(Stream istrm)
+		{
+			// ReadByte returns -1 at end of stream, and -1 has bit 0x20 set, so an exhausted
+			// stream also marks the record as null.
+			int varDataType = istrm.ReadByte();
+			// Only bit 0x20 is tested; once set, the flag is never cleared by a later call.
+			if ((varDataType & 0x20) != 0)
+				l_IsNull = true;
+		}
+
+		// Determine value of a String field from a VarData block.
+		public void SetText(int varMeta2, byte[] data)
+		{
+			// Only kinds 11 and 144 are stored; any other value is ignored and leaves the current
+			// text unchanged.
+			switch (varMeta2)
+			{
+				case 11:
+					// The name is decoded as Unicode while notes use ASCII, so the two must not
+					// share a decoder.
+					l_Name = MppStringHelper.DecodeUnicode(data);
+                    break;
+				case 144:
+					l_Notes = MppStringHelper.DecodeAscii(data);
+                    break;
+            }
+		}
+
+		public bool IsExtended(int varMeta2)
+		{
+			// Values of 256 and above count as extended, so 255 is not and 256 is.
+			return varMeta2 >= 256;
+		}
+
+		public int Kind
+		{
+			// Fixed record kind reported for every task record.
+			get { return 47; }
+		}
+
+		public bool IsActive
+		{
+			get { return true; }
+		}
+
+		// Get internal ID of the record.
+		public int Id
+		{
+			get { return l_ID; }
+		}
+
+		/// <summary>
+		/// Ordering uses the unique number, not Id, so sorted order can differ from record order.
+		/// </summary>
+		public int CompareTo(Object obj)
+		{
+			// Passing null or another type throws ArgumentException instead of sorting first.
+			if (obj is TaskRecord)
+			{
+				TaskRecord temp = (TaskRecord)obj;
+				return this.SequenceNumber.CompareTo(temp.SequenceNumber);
+			}
+            else
+			throw new ArgumentException("object is not a TBkndTask");
+		}
+
+		// Implement properties.
+		public string Label
+		{
+			get { return l_Name; }
+			set { l_Name = value; }
+		}
+
+		public string Note
+		{
+			get { return l_Notes; }
+			set { l_Notes = value; }
+		}
+
+		public int SequenceNumber
+		{
+			get { return l_UniqueID; }
+		}
+
+		public DateTime OpenTime
+		{
+			get { return l_Start; }
+		}
+
+		public DateTime CloseTime
+		{
+			// Returns the early start date, not the finish date.
+			get { return l_EarlyStart; }
+		}
+
+		public DateTime ExpireTime
+		{
+			get { return l_EarlyFinish; }
+		}
+
+		public short Code
+		{
+			get { return l_OutlineLevel; }
+		}
+
+		public int Quantity
+		{
+			get { return l_HyperlinkResourceId; }
+		}
+
+		public short Level
+		{
+			get { return l_PercentWorkComplete; }
+		}
+
+		public int Count
+		{
+			get { return l_Count; }
+		}
+
+		public int Offset
+		{
+			get { return l_Offset; }
+		}
+
+		public int Length
+		{
+			get { return l_Length; }
+		}
+
+		public short Mode
+		{
+			get { return l_Mode; }
+		}
+
+		public short Flag
+		{
+			get { return l_Flag; }
+		}
+
+		public DateTime ReceivedTime
+		{
+			get { return l_BaselineStart; }
+		}
+
+		public DateTime SendTime
+		{
+			// Returns the actual finish date; the actual start date is read but not exposed here.
+			get { return l_ActualFinish; }
+		}
+
+		public DateTime StampTime
+		{
+			get { return l_StampTime; }
+		}
+
+		public DateTime BidTime
+		{
+			get { return l_LateFinish; }
+		}
+
+		public DateTime AskTime
+		{
+			get { return l_LateStart; }
+		}
+
+		public short Status
+		{
+			get { return l_ConstraintType; }
+		}
+
+		public short Rank
+		{
+			get { return l_Stop; }
+		}
+
+		public short Tier
+		{
+			get { return l_Resume; }
+		}
+
+		public short Stage
+		{
+			get { return l_ResumeValid; }
+		}
+
+		public DateTime TradeTime
+		{
+			get { return l_Deadline; }
+		}
+
+		public DateTime QuoteTime
+		{
+			get { return l_Hyperlink; }
+		}
+
+		public DateTime SettleTime
+		{
+			get { return l_HyperlinkAddress2; }
+		}
+
+		public int Index
+		{
+			get { return l_RelationLists; }
+		}
+
+		public double Price
+		{
+			get { return l_ActualCost; }
+		}
+
+		public double Open
+		{
+			get { return l_ActualOverTimeCost; }
+		}
+
+		public double High
+		{
+			get { return l_ActualWork; }
+		}
+
+		public double Low
+		{
+			get { return l_ACWP; }
+		}
+
+		public double Close
+		{
+			get { return l_RegularWork; }
+		}
+
+		public double Volume
+		{
+			get { return l_RemainingCost; }
+		}
+
+		public double Turnover
+		{
+			get { return l_RemainingOvertimeCost; }
+		}
+
+		public double Spread
+		{
+			get { return l_RemainingOvertimeWork; }
+		}
+
+		public double YieldValue
+		{
+			get { return l_RemainingWork; }
+		}
+
+		public double Rate
+		{
+			get { return l_EstimatedWork; }
+		}
+
+		// Determine if a VarData Block was assigned null (bit flag)
+		public bool IsValid
+		{
+			get { return l_IsNull; }
+		}
+	}
+
+}
