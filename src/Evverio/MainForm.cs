@@ -403,7 +403,8 @@ namespace Evverio
 			}
 			catch
 			{
-				ofh.RemoveMruIndex(index);
+				// The failed file was promoted to the top, so that is the entry to drop.
+				ofh.RemoveMruIndex(0);
 				ofh.UpdateMenu();
 				UpdateProjectMru();
 				MessageBox.Show(this, "HD Evverio cannot open the file.\n\nCheck that the file is in a recognised format.",
@@ -429,6 +430,14 @@ namespace Evverio
 				this.Activate();
 				SplashScreen.SplashManager.CloseSplashScreen();
 			}
+		}
+
+		/// <summary>
+		/// The XML text of a recent-files list holding the given File entries.
+		/// </summary>
+		public static string XmlStringFormat(string entries)
+		{
+			return "<?xml version=\"1.0\" encoding=\"utf-8\"?><MruList>" + entries + "</MruList>";
 		}
 
 		private void UpdateProjectMru()

@@ -73,6 +73,16 @@ namespace MPPDataLayer
             get { return false; }
         }
 
+        int IRecord.RecordSize
+        {
+            get { return HeaderSize; }
+        }
+
+        bool IRecord.HasPayload
+        {
+            get { return HasChildren; }
+        }
+
         public int Ordinal
         {
             get { return uniqueId; }

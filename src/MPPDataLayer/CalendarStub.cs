@@ -53,6 +53,21 @@ namespace MPPDataLayer
             get { return -1; }
         }
 
+        int IRecord.RecordSize
+        {
+            get { return Id; }
+        }
+
+        bool IRecord.HasPayload
+        {
+            get { return IsEnd; }
+        }
+
+        int IRecord.UniqueId
+        {
+            get { return Index; }
+        }
+
         public int CompareTo(object obj)
         {
             return 0;

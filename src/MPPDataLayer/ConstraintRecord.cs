@@ -39,11 +39,11 @@ namespace MPPDataLayer
         }
 
         /// <summary>
-        /// True only for zero.
+        /// True when the span holds the 20 bytes that ReadFrom reads.
         /// </summary>
-        public bool IsDefaultVersion(int fileVersion)
+        public bool CanReadVersion(int fileVersion)
         {
-            return fileVersion == 0;
+            return fileVersion >= 20;
         }
 
         #region IComparable Members
@@ -61,6 +61,11 @@ namespace MPPDataLayer
         public int OwnerId
         {
             get { return ownerId; }
+        }
+
+        int IRecord.UniqueId
+        {
+            get { return OwnerId; }
         }
 
         public int CompareTo(object obj)

@@ -51,6 +51,21 @@ namespace MPPDataLayer
             get { return -1; }
         }
 
+        int IRecord.RecordSize
+        {
+            get { return Id; }
+        }
+
+        bool IRecord.HasPayload
+        {
+            get { return IsEnd; }
+        }
+
+        int IRecord.UniqueId
+        {
+            get { return Index; }
+        }
+
         /// <summary>
         /// Always 0, so sorted order among these records is undefined.
         /// </summary>

@@ -69,8 +69,8 @@ namespace MPPDataLayer
             storageName = parDirectory.rc;
             IRecord r = RecordFactory.CreateRecord(parDirectory.rc);
             // A null record means the storage name is not one RecordFactory knows; in that case or
-            // with a zero r.ob, the collection stays empty.
-            if ((r == null) || (r.ob == 0))
+            // with a zero r.RecordSize, the collection stays empty.
+            if ((r == null) || (r.RecordSize == 0))
             {
                 return;
             }
@@ -90,6 +90,10 @@ namespace MPPDataLayer
             {
                 int size = reader.ReadInt32();
                 int offset = reader.ReadInt32();
+                // Each entry holds size and offset (8 bytes) plus r.RecordSize - 8 further bytes,
+                // so every entry is r.RecordSize bytes long; they are read before a span is
+                // skipped, so the next entry starts in step.
+                byte[] entryData = reader.ReadBytes(r.RecordSize - 8);
                 // Spans starting outside FixedData are skipped, along with their metadata bytes,
                 // so indexes into fixedData stay aligned with fixedOffsets.
                 if ((offset < 0) || (offset > maxOffsetSize))
@@ -104,9 +108,7 @@ namespace MPPDataLayer
                     size = available;
                 }
                 fixedOffsets.Add(new RecordSpan(offset, size));
-                // Each entry holds size and offset (8 bytes) plus r.ob - 8 further bytes, so every
-                // entry is r.ob bytes long.
-                fixedData.Add(reader.ReadBytes(r.ob - 8));
+                fixedData.Add(entryData);
             }
 
             int dataIndex = 0;
@@ -117,7 +119,7 @@ namespace MPPDataLayer
                 if (r.CanReadVersion(span.Length))
                 {
                     // A fresh record per span; the first instance serves only as a template for
-                    // r.ob and r.oc.
+                    // r.RecordSize and r.HasPayload.
                     r = RecordFactory.CreateRecord(parDirectory.rc);
                     st2.Seek((long)span.Offset, SeekOrigin.Begin);
                     r.ReadFrom(st2);
@@ -131,14 +133,14 @@ namespace MPPDataLayer
 
             // Uses the last record created, which has the same type as the rest, to decide whether
             // the table has variable data.
-            if (r.oc)
+            if (r.HasPayload)
             {
                 Hashtable varData = ReadVarData(ref parDirectory);
                 foreach (IRecord record in records)
                 {
                     // Assumes every record's id has an entry in varData; a missing id yields null
                     // and the foreach throws.
-                    foreach (FieldEntry entry in (ArrayList)varData[record.od])
+                    foreach (FieldEntry entry in (ArrayList)varData[record.UniqueId])
                     {
                         record.SetFieldData(entry.FieldType, entry.FieldData);
                     }
@@ -223,7 +225,7 @@ namespace MPPDataLayer
             {
                 foreach (IRecord record in records)
                 {
-                    if (record.od == uniqueID)
+                    if (record.UniqueId == uniqueID)
                         return record;
                 }
                 return null;

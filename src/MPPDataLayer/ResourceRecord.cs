@@ -81,8 +81,8 @@ namespace MPPDataLayer
         public bool CanReadVersion(int fileVersion)
         {
             // Layout total: 4+4+2+2+2+6+8+8 = 36 bytes, then 10 doubles (80), 16 reserved and 8
-            // doubles (64), giving 196, above the 188 checked here.
-            return fileVersion >= 188;
+            // doubles (64), giving 196.
+            return fileVersion >= 196;
 
         } // func
 
@@ -101,6 +101,16 @@ namespace MPPDataLayer
         public int ResourceId
         {
             get { return resourceId; }
+        }
+
+        bool IRecord.HasPayload
+        {
+            get { return IsVisible; }
+        }
+
+        int IRecord.UniqueId
+        {
+            get { return ResourceId; }
         }
 
         /// <summary>

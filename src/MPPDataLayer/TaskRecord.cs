@@ -69,7 +69,7 @@ public class TaskRecord : IRecord, IComparable
 		}
 
 		// Read data from an MS Project file.
-		public void Read(Stream istrm)
+		public void ReadFrom(Stream istrm)
 		{
 			// The reader is not disposed, so the caller's stream stays open and positioned just
 			// past this record.
@@ -134,7 +134,7 @@ public class TaskRecord : IRecord, IComparable
 			l_ACTUALOVERTIMEWORK = reader.ReadDouble();
 			}
 
-		public void ReadFlags(Stream istrm)
+		public void WriteTo(Stream istrm)
 		{
 			// ReadByte returns -1 at end of stream, and -1 has bit 0x20 set, so an exhausted
 			// stream also marks the record as null.
@@ -145,7 +145,7 @@ public class TaskRecord : IRecord, IComparable
 		}
 
 		// Determine value of a String field from a VarData block.
-		public void SetText(int varMeta2, byte[] data)
+		public void SetFieldData(int varMeta2, byte[] data)
 		{
 			// Only kinds 11 and 144 are stored; any other value is ignored and leaves the current
 			// text unchanged.
@@ -162,7 +162,7 @@ public class TaskRecord : IRecord, IComparable
             }
 		}
 
-		public bool IsExtended(int varMeta2)
+		public bool CanReadVersion(int varMeta2)
 		{
 			// Values of 256 and above count as extended, so 255 is not and 256 is.
 			return varMeta2 >= 256;
@@ -183,6 +183,21 @@ public class TaskRecord : IRecord, IComparable
 		public int Id
 		{
 			get { return l_ID; }
+		}
+
+		int IRecord.RecordSize
+		{
+			get { return Kind; }
+		}
+
+		bool IRecord.HasPayload
+		{
+			get { return IsActive; }
+		}
+
+		int IRecord.UniqueId
+		{
+			get { return Id; }
 		}
 
 		/// <summary>

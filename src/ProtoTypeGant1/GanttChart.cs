@@ -164,13 +164,13 @@ namespace ProtoTypeGant1
 				{
 					// The range is widened for every item, visible or not, so the scroll range
 					// always covers all tasks.
-					if (minDate > item.Row.nl)
+					if (minDate > item.Row.StartDate)
 					{
-						minDate = item.Row.nl;
+						minDate = item.Row.StartDate;
 					}
-					if (maxDate < item.Row.caf8454d972e2346)
+					if (maxDate < item.Row.FinishDate)
 					{
-						maxDate = item.Row.caf8454d972e2346;
+						maxDate = item.Row.FinishDate;
 					}
 
 					// A bar that ends before the window is still laid out when one of its
@@ -181,16 +181,16 @@ namespace ProtoTypeGant1
 					// assignments.
 					foreach (AssignmentBase assignment in dataSource.AssignmentViews)
 					{
-						if (assignment.f37f8db31a454a60 != item.Row.nk)
+						if (assignment.TaskId != item.Row.TaskUid)
 						{
 							continue;
 						}
-						RenderItem successor = dataSource.RenderItems.FindByKey(assignment.f5fb37dcf337197c);
+						RenderItem successor = dataSource.RenderItems.FindByKey(assignment.ResourceId);
 						if (successor == null)
 						{
 							continue;
 						}
-						if (item.Row.caf8454d972e2346 <= visibleStart && successor.Row.nl >= visibleStart)
+						if (item.Row.FinishDate <= visibleStart && successor.Row.StartDate >= visibleStart)
 						{
 							linkCrossesView = true;
 							break;
@@ -200,21 +200,21 @@ namespace ProtoTypeGant1
 					// An item is kept when it starts in the window, finishes in the window, spans
 					// the whole window, or has a link crossing into the view.
 					if (linkCrossesView
-						|| (item.Row.nl >= visibleStart && item.Row.nl <= visibleEnd)
-						|| (item.Row.caf8454d972e2346 >= visibleStart && item.Row.caf8454d972e2346 <= visibleEnd)
-						|| (item.Row.nl <= visibleStart && item.Row.caf8454d972e2346 >= visibleEnd))
+						|| (item.Row.StartDate >= visibleStart && item.Row.StartDate <= visibleEnd)
+						|| (item.Row.FinishDate >= visibleStart && item.Row.FinishDate <= visibleEnd)
+						|| (item.Row.StartDate <= visibleStart && item.Row.FinishDate >= visibleEnd))
 					{
 						// Whole days from the range start. The time of day is added separately
 						// below as minutes.
-						int startDay = item.Row.nl.Subtract(start).Days;
+						int startDay = item.Row.StartDate.Subtract(start).Days;
 						int height;
 						// Bar heights as fractions of the row: milestone 80%, task 60%, summary
 						// 30%. With rowHeight 20 that gives 16, 12 and 6 pixels.
-						if (item.Row.nm == TaskKind.Milestone)
+						if (item.Row.State == TaskKind.Milestone)
 						{
 							height = rowHeight * 80 / 100;
 						}
-						else if (item.Row.nm == TaskKind.Summary)
+						else if (item.Row.State == TaskKind.Summary)
 						{
 							height = rowHeight * 30 / 100;
 						}
@@ -256,8 +256,8 @@ namespace ProtoTypeGant1
 						// to rows.
 						if (knownMode)
 						{
-							TimeSpan duration = item.Row.caf8454d972e2346.Subtract(item.Row.nl);
-							int startMinutes = item.Row.nl.Hour * 60 + item.Row.nl.Minute;
+							TimeSpan duration = item.Row.FinishDate.Subtract(item.Row.StartDate);
+							int startMinutes = item.Row.StartDate.Hour * 60 + item.Row.StartDate.Minute;
 							// Only the days, hours and minutes of the duration are used; seconds
 							// are dropped.
 							int durationMinutes = duration.Days * 24 * 60 + duration.Hours * 60 + duration.Minutes;
@@ -265,7 +265,7 @@ namespace ProtoTypeGant1
 							bounds.X = bounds.X + (int)(startMinutes * minuteWidth);
 							// A milestone is drawn as a square of the bar height, whatever its
 							// duration.
-							if (item.Row.nm == TaskKind.Milestone)
+							if (item.Row.State == TaskKind.Milestone)
 							{
 								bounds.Width = height;
 							}
@@ -275,7 +275,7 @@ namespace ProtoTypeGant1
 								// A plain task of zero length is kept at least 1 pixel wide so it
 								// stays visible and can be hovered. A summary can still end up 0
 								// wide.
-								if (item.Row.nm != TaskKind.Summary && bounds.Width == 0)
+								if (item.Row.State != TaskKind.Summary && bounds.Width == 0)
 								{
 									bounds.Width = 1;
 								}
@@ -301,29 +301,29 @@ namespace ProtoTypeGant1
 			{
 				if (item.Row != null)
 				{
-					if (minDate > item.Row.nl)
+					if (minDate > item.Row.StartDate)
 					{
-						minDate = item.Row.nl;
+						minDate = item.Row.StartDate;
 					}
-					if (maxDate < item.Row.caf8454d972e2346)
+					if (maxDate < item.Row.FinishDate)
 					{
-						maxDate = item.Row.caf8454d972e2346;
+						maxDate = item.Row.FinishDate;
 					}
 
-					if ((item.Row.nl >= visibleStart && item.Row.nl <= visibleEnd)
-						|| (item.Row.caf8454d972e2346 >= visibleStart && item.Row.caf8454d972e2346 <= visibleEnd)
-						|| (item.Row.nl <= visibleStart && item.Row.caf8454d972e2346 >= visibleEnd))
+					if ((item.Row.StartDate >= visibleStart && item.Row.StartDate <= visibleEnd)
+						|| (item.Row.FinishDate >= visibleStart && item.Row.FinishDate <= visibleEnd)
+						|| (item.Row.StartDate <= visibleStart && item.Row.FinishDate >= visibleEnd))
 					{
 						// The +1 counts both end days, so a task that starts and finishes on the
 						// same day is one day wide.
-						int days = item.Row.caf8454d972e2346.Subtract(item.Row.nl).Days + 1;
-						int startDay = item.Row.nl.Subtract(start).Days;
+						int days = item.Row.FinishDate.Subtract(item.Row.StartDate).Days + 1;
+						int startDay = item.Row.StartDate.Subtract(start).Days;
 						int height;
-						if (item.Row.nm == TaskKind.Milestone)
+						if (item.Row.State == TaskKind.Milestone)
 						{
 							height = rowHeight * 80 / 100;
 						}
-						else if (item.Row.nm == TaskKind.Summary)
+						else if (item.Row.State == TaskKind.Summary)
 						{
 							height = rowHeight * 30 / 100;
 						}
@@ -401,11 +401,11 @@ namespace ProtoTypeGant1
 				}
 				StringBuilder text = new StringBuilder();
 				SolidBrush textBrush = new SolidBrush(Color.Black);
-				if (item.Row.nm == TaskKind.Milestone)
+				if (item.Row.State == TaskKind.Milestone)
 				{
 					text.Append("Milestone\r\n");
 				}
-				else if (item.Row.nm == TaskKind.Summary)
+				else if (item.Row.State == TaskKind.Summary)
 				{
 					text.Append("Summary\r\n");
 				}
@@ -413,9 +413,9 @@ namespace ProtoTypeGant1
 				{
 					text.Append("Task\r\n");
 				}
-				text.Append(string.Format("Task: {0}\r\n", item.Row.f347938c49be8d9c));
-				text.Append(string.Format("Start: {0}\r\n", item.Row.nl.ToString("ddd dd/MM/yy")));
-				text.Append(string.Format("Finish: {0}\r\n", item.Row.caf8454d972e2346.ToString("ddd dd/MM/yy")));
+				text.Append(string.Format("Task: {0}\r\n", item.Row.TaskName));
+				text.Append(string.Format("Start: {0}\r\n", item.Row.StartDate.ToString("ddd dd/MM/yy")));
+				text.Append(string.Format("Finish: {0}\r\n", item.Row.FinishDate.ToString("ddd dd/MM/yy")));
 				SizeF size = graphics.MeasureString(text.ToString(), font);
 				int width = (int)size.Width;
 				int height = (int)size.Height;
@@ -484,8 +484,7 @@ namespace ProtoTypeGant1
 					PaintDayHeader(e.Graphics);
 					e.Graphics.SetClip(new Rectangle(0, captionHeight + dayBarHeight, base.Width, base.Height));
 					PaintWatermark(e.Graphics);
-					// In day view the bars are drawn by dbcf925a95450155.
-					dbcf925a95450155(e.Graphics);
+					PaintTasks(e.Graphics);
 					PaintLinks(e.Graphics);
 					e.Graphics.ResetClip();
 					break;
@@ -622,11 +621,11 @@ namespace ProtoTypeGant1
 			GraphicsContainer container = graphics.BeginContainer();
 			foreach (RenderItem item in rows)
 			{
-				if (item.Row.nm == TaskKind.Milestone)
+				if (item.Row.State == TaskKind.Milestone)
 				{
 					dn(graphics, item.Bounds, Color.Black);
 				}
-				else if (item.Row.nm == TaskKind.Summary)
+				else if (item.Row.State == TaskKind.Summary)
 				{
 					Rectangle bar = item.Bounds;
 					graphics.FillRectangle(new SolidBrush(Color.Black), bar);
@@ -657,9 +656,9 @@ namespace ProtoTypeGant1
 				{
 					graphics.FillRectangle(new LinearGradientBrush(item.Bounds, taskBackColor, taskBackColor2, 270f, true), item.Bounds);
 					graphics.DrawRectangle(new Pen(taskBorderColor, 1f), item.Bounds);
-					// nn is used as a percentage, so 50 fills half the width. The progress strip
+					// OutlineLevel is used as a percentage, so 50 fills half the width. The progress strip
 					// is the middle third of the bar's height.
-					float progressWidth = item.Bounds.Width / 100f * item.Row.nn;
+					float progressWidth = item.Bounds.Width / 100f * item.Row.OutlineLevel;
 					float progressHeight = item.Bounds.Height / 3f;
 					Rectangle progress = item.Bounds;
 					progress.Height = (int)progressHeight;
@@ -670,13 +669,13 @@ namespace ProtoTypeGant1
 
 				// The label is drawn 20 pixels to the right of the bar's right edge. Items with an
 				// empty label skip it.
-				if (item.Row.b75df788ec77812b.Length <= 0)
+				if (item.Row.ResourceName.Length <= 0)
 				{
 					continue;
 				}
 				Rectangle labelArea = item.Bounds;
 				labelArea.X = item.Bounds.Right + 20;
-				graphics.DrawString(item.Row.b75df788ec77812b, new Font("Tahoma", 8f, FontStyle.Bold), new SolidBrush(Color.Black), labelArea.X, labelArea.Y);
+				graphics.DrawString(item.Row.ResourceName, new Font("Tahoma", 8f, FontStyle.Bold), new SolidBrush(Color.Black), labelArea.X, labelArea.Y);
 			}
 			graphics.EndContainer(container);
 		}
@@ -698,17 +697,17 @@ namespace ProtoTypeGant1
 				int gap = 5;
 				Pen pen = new Pen(Color.Blue);
 				pen.Width = 1f;
-				RenderItem predecessor = rows.FindByKey(assignment.f37f8db31a454a60);
+				RenderItem predecessor = rows.FindByKey(assignment.TaskId);
 				if (predecessor == null)
 				{
 					continue;
 				}
-				RenderItem successor = rows.FindByKey(assignment.f5fb37dcf337197c);
+				RenderItem successor = rows.FindByKey(assignment.ResourceId);
 				if (successor == null)
 				{
 					continue;
 				}
-				switch (assignment.nj)
+				switch (assignment.Task)
 				{
 					case LinkType.FinishToFinish:
 						DrawFinishToFinishLink(graphics, pen, predecessor, successor, gap);
@@ -843,6 +842,19 @@ namespace ProtoTypeGant1
 			points[0] = new Point(tip.X, tip.Y);
 			points[1] = new Point(tip.X + length, tip.Y - halfHeight);
 			points[2] = new Point(tip.X + length, tip.Y + length);
+			graphics.FillPolygon(new SolidBrush(color), points);
+		}
+
+		/// <summary>
+		/// Draws a milestone as a diamond filling the bounds.
+		/// </summary>
+		private void dn(Graphics graphics, Rectangle bounds, Color color)
+		{
+			Point[] points = new Point[4];
+			points[0] = new Point(bounds.Left + bounds.Width / 2, bounds.Top);
+			points[1] = new Point(bounds.Right, bounds.Top + bounds.Height / 2);
+			points[2] = new Point(bounds.Left + bounds.Width / 2, bounds.Bottom);
+			points[3] = new Point(bounds.Left, bounds.Top + bounds.Height / 2);
 			graphics.FillPolygon(new SolidBrush(color), points);
 		}
 

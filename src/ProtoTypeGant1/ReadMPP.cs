@@ -54,7 +54,7 @@ namespace ProtoTypeGant1
 		{
 			foreach (RenderItem rri in this)
 			{
-				if(rri.Row.taskID == ID)
+				if(rri.Row.TaskUid == ID)
 					return rri;
 			}
 			return null;
@@ -154,17 +154,17 @@ namespace ProtoTypeGant1
 			_record = record;
 		}
 
-		public int TaskId
+		public override int TaskId
 		{
 			get { return _record.ConstraintId; }
 		}
 
-		public int ResourceId
+		public override int ResourceId
 		{
 			get { return _record.SecondaryId; }
 		}
 
-		public LinkType Task
+		public override LinkType Task
 		{
 			get { return (LinkType)_record.Kind; }
 		}

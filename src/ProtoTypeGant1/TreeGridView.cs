@@ -300,37 +300,37 @@ namespace ProtoTypeGant1
 			}
 		}
 		
-		public int TaskUid
+		public override int TaskUid
 		{
 			get {return mppTask.Id;}
 		}
 
-		public string TaskName
+		public override string TaskName
 		{
 			get {return mppTask.Label;}
 		}
 
-		public DateTime StartDate
+		public override DateTime StartDate
 		{
 			get {return mppTask.ReceivedTime;}
 		}
 
-		public DateTime FinishDate
+		public override DateTime FinishDate
 		{
 			get {return mppTask.OpenTime;}
 		}
 
-		public TaskKind State
+		public override TaskKind State
 		{
 			get {return _State;}
 		}
 
-		public int OutlineLevel
+		public override int OutlineLevel
 		{
 			get {return mppTask.Rank;}
 		}
 
-		public string ResourceName
+		public override string ResourceName
 		{
 			get {return _ResourceDetails;}
 		}

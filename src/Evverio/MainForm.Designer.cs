@@ -1,0 +1,7 @@
+namespace Evverio
+{
+	public partial class MainForm
+	{
+		private Microsoft.Samples.AppUpdater.ApplicationUpdater applicationUpdater;
+	}
+}
