@@ -42,9 +42,9 @@ namespace ProtoTypeGant1
 			// GanttChart
 			//
 			this.dayWidth = 20;
-			this.rowHeight = 19;
+			this.rowHeight = 17;
 			this.captionHeight = 20;
-			this.dayBarHeight = 15;
+			this.dayBarHeight = 18;
 			this.backgroundColor = Color.White;
 			this.ganttBackColor = Color.White;
 			this.alternateBackColor = Color.FromArgb(245, 245, 250);

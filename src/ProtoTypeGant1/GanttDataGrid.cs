@@ -42,6 +42,16 @@ namespace ProtoTypeGant1
 		{
 			GridVScrolled(sender, e);
 		}
+
+		/// <summary>
+		/// Mono's DataGrid ends the current edit of its list when it loses focus, and throws while
+		/// no project is bound, so the grid leaves quietly then.
+		/// </summary>
+		protected override void OnLeave(EventArgs e)
+		{
+			if (DataSource != null)
+				base.OnLeave(e);
+		}
 	}
 
 	/// <summary>
@@ -84,7 +94,11 @@ namespace ProtoTypeGant1
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
 		{
 			g.FillRectangle(backBrush, bounds);
-			PaintCell(g, bounds, (string)GetColumnValueAtRow(source, rowNum), rowNum, foreBrush);
+			// While the grid catches up with a shorter list it paints rows that are gone, whose
+			// value is DBNull.
+			string text = GetColumnValueAtRow(source, rowNum) as string;
+			if (text != null)
+				PaintCell(g, bounds, text, rowNum, foreBrush);
 		}
 
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, bool alignToRight)

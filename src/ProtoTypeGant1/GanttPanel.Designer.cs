@@ -19,13 +19,13 @@ namespace ProtoTypeGant1
 			this.taskGridPanel.Dock = System.Windows.Forms.DockStyle.Left;
 			this.taskGridPanel.Location = new System.Drawing.Point(0, 0);
 			this.taskGridPanel.Name = "taskGridPanel";
-			this.taskGridPanel.Size = new System.Drawing.Size(400, 300);
+			this.taskGridPanel.Size = new System.Drawing.Size(450, 300);
 			this.taskGridPanel.TabIndex = 0;
 			this.taskGridPanel.Load += new System.EventHandler(this.taskGridPanel_Load);
 			//
 			// splitter
 			//
-			this.splitter.Location = new System.Drawing.Point(400, 0);
+			this.splitter.Location = new System.Drawing.Point(450, 0);
 			this.splitter.Name = "splitter";
 			this.splitter.Size = new System.Drawing.Size(4, 300);
 			this.splitter.TabIndex = 1;
@@ -35,9 +35,9 @@ namespace ProtoTypeGant1
 			// ganttChart
 			//
 			this.ganttChart.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.ganttChart.Location = new System.Drawing.Point(404, 0);
+			this.ganttChart.Location = new System.Drawing.Point(454, 0);
 			this.ganttChart.Name = "ganttChart";
-			this.ganttChart.Size = new System.Drawing.Size(396, 300);
+			this.ganttChart.Size = new System.Drawing.Size(346, 300);
 			this.ganttChart.TabIndex = 2;
 			this.ganttChart.Scroll += new System.Windows.Forms.ScrollEventHandler(this.ganttChart_Scroll);
 			//

@@ -13,7 +13,8 @@ namespace Common
 	{
 		public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
 		{
-			string path = Path.Combine(Path.GetDirectoryName(type.Assembly.Location), type.FullName + ".lic");
+			string folder = Path.GetDirectoryName(new Uri(type.Assembly.CodeBase).LocalPath);
+			string path = Path.Combine(folder, type.FullName + ".lic");
 			if (!File.Exists(path))
 				return null;
 			DateTime expiry;

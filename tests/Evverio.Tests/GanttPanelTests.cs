@@ -1,0 +1,217 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using ProtoTypeGant1;
+using Xunit;
+
+namespace Evverio.Tests
+{
+	/// <summary>
+	/// The jobs of the task grid and the Gantt chart, through a GanttPanel joined to a
+	/// ProjectModel as MainForm joins them, shown in a form.
+	/// </summary>
+	public class GanttPanelTests : IDisposable
+	{
+		private readonly Form form = new Form();
+		private readonly ProjectModel model = new ProjectModel();
+		private readonly GanttPanel panel = new GanttPanel();
+		private readonly GanttChart chart;
+		private readonly GanttDataGrid grid;
+
+		public GanttPanelTests()
+		{
+			form.ClientSize = new Size(1200, 400);
+			panel.Dock = DockStyle.Fill;
+			form.Controls.Add(panel);
+			ProjectModel project = model;
+			panel.SetProject(ref project);
+			form.Show();
+			string path = ProjectFileWriter.Sample();
+			panel.LoadProject(path);
+			File.Delete(path);
+			Application.DoEvents();
+			chart = Find<GanttChart>(panel);
+			grid = Find<GanttDataGrid>(panel);
+		}
+
+		public void Dispose()
+		{
+			form.Dispose();
+		}
+
+		private static T Find<T>(Control parent) where T : Control
+		{
+			foreach (Control child in parent.Controls)
+			{
+				T found = child as T ?? Find<T>(child);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>Calls a control's protected On... method, as a user's input would.</summary>
+		private static void Raise(Control control, string method, EventArgs e)
+		{
+			control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null)
+				.Invoke(control, new object[] { e });
+		}
+
+		private static MouseEventArgs Click(int x, int y)
+		{
+			return new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+		}
+
+		private Rectangle Bar(string taskName)
+		{
+			foreach (RenderItem item in chart.Rows)
+				if (item.Row.TaskName == taskName)
+					return item.Bounds;
+			return Rectangle.Empty;
+		}
+
+		private int GridRows
+		{
+			get { return ((CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember]).Count; }
+		}
+
+		[Fact]
+		public void OpeningAFileFillsTheGridAndLaysOutABarPerRow()
+		{
+			Assert.Equal(4, GridRows);
+			Assert.Equal(4, chart.Rows.Count);
+			// Foundations runs from Monday 2 March 08:00 to Friday 08:00; the chart starts a week
+			// before the first task's Monday, at 20 pixels a day below 20 + 18 header pixels.
+			Assert.Equal(new Rectangle(146, 58, 80, 10), Bar("Foundations"));
+			// The grid's row and the chart's row line up on screen.
+			int gridRow = grid.PointToScreen(grid.GetCellBounds(1, 0).Location).Y;
+			int chartRow = chart.PointToScreen(new Point(0, Bar("Foundations").Top - 3)).Y;
+			Assert.InRange(chartRow - gridRow, -1, 1);
+		}
+
+		[Fact]
+		public void ClickingTheExpandImageHidesAndShowsTheChildren()
+		{
+			Rectangle cell = grid.GetCellBounds(0, 2);
+			Point expander = new Point(cell.X + 2 + 12 + 8, cell.Y + cell.Height / 2);
+
+			Raise(grid, "OnMouseDown", Click(expander.X, expander.Y));
+			Application.DoEvents();
+			Assert.Equal(2, GridRows);
+			Assert.Equal(2, chart.Rows.Count);
+			Assert.Equal(Rectangle.Empty, Bar("Foundations"));
+
+			Raise(grid, "OnMouseDown", Click(expander.X, expander.Y));
+			Application.DoEvents();
+			Assert.Equal(4, GridRows);
+		}
+
+		[Fact]
+		public void ClickingTheNoteIconShowsTheTasksNotes()
+		{
+			string shownTitle = null;
+			string shownText = null;
+			Timer closer = new Timer();
+			closer.Interval = 100;
+			closer.Tick += delegate
+			{
+				foreach (Form open in Application.OpenForms)
+				{
+					if (open is NotesForm)
+					{
+						closer.Stop();
+						shownTitle = open.Text;
+						shownText = Find<RichTextBox>(open).Text;
+						open.Close();
+						return;
+					}
+				}
+			};
+			closer.Start();
+			Rectangle cell = grid.GetCellBounds(1, 1);
+
+			// Foundations' icons are "3,1": the note icon is the second.
+			Raise(grid, "OnMouseDown", Click(cell.X + 2 + 18 + 8, cell.Y + cell.Height / 2));
+
+			Assert.Equal("Foundations - Notes", shownTitle);
+			Assert.Equal("Pour on a dry day.", shownText.Trim());
+		}
+
+		[Fact]
+		public void HoveringOverABarDrawsItsTooltip()
+		{
+			Rectangle bar = Bar("Foundations");
+			Point mouse = new Point(bar.X + 10, bar.Y + 5);
+			Bitmap before = new Bitmap(chart.Width, chart.Height);
+			chart.DrawToBitmap(before, new Rectangle(0, 0, chart.Width, chart.Height));
+
+			Raise(chart, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, mouse.X, mouse.Y, 0));
+			Bitmap after = new Bitmap(chart.Width, chart.Height);
+			chart.DrawToBitmap(after, new Rectangle(0, 0, chart.Width, chart.Height));
+
+			Assert.NotEqual(Color.Cornsilk.ToArgb(), before.GetPixel(mouse.X + 19, mouse.Y + 19).ToArgb());
+			Assert.Equal(Color.Cornsilk.ToArgb(), after.GetPixel(mouse.X + 19, mouse.Y + 19).ToArgb());
+		}
+
+		[Fact]
+		public void DayViewZoomsToSixHourCellsAndWeekViewZoomsBack()
+		{
+			panel.RenderChart();
+			// Each 6-hour cell is 20 pixels wide, so a day is 80 and 08:00 is 26 pixels in.
+			Assert.Equal(new Rectangle(7 * 80 + 26, 58, 4 * 80, 10), Bar("Foundations"));
+
+			panel.ResetChart();
+			Assert.Equal(new Rectangle(146, 58, 80, 10), Bar("Foundations"));
+		}
+
+		[Fact]
+		public void ScrollingTheChartDownScrollsTheGridAndScrollingAcrossMovesTheTimeline()
+		{
+			Rectangle firstRow = grid.GetCellBounds(0, 0);
+			VScrollBar vertical = Find<VScrollBar>(chart);
+			vertical.Value = 1;
+			Raise(vertical, "OnScroll", new ScrollEventArgs(ScrollEventType.SmallIncrement, 0, 1));
+			Application.DoEvents();
+			Assert.Equal(58 - 17, Bar("Foundations").Y);
+			Assert.Equal(1, grid.HitTest(firstRow.X + 2, firstRow.Y + 2).Row);
+
+			HScrollBar horizontal = Find<HScrollBar>(chart);
+			horizontal.Value = 100;
+			Raise(horizontal, "OnScroll", new ScrollEventArgs(ScrollEventType.SmallIncrement, 0, 100));
+			Assert.Equal(146 - 100, Bar("Foundations").X);
+		}
+
+		[Fact]
+		public void ClosingTheProjectEmptiesGridAndChart()
+		{
+			model.Reset();
+			Application.DoEvents();
+
+			Assert.Equal(0, GridRows);
+			Assert.Equal(0, chart.Rows.Count);
+		}
+
+		[Fact]
+		public void BarsTakeTheirHeightFromTheirKind()
+		{
+			// Rows of 17 pixels: a milestone is 80% high and as wide, a task 60%, a summary 30%.
+			Assert.Equal(5, Bar("Build").Height);
+			Assert.Equal(10, Bar("Foundations").Height);
+			Assert.Equal(new Size(13, 13), Bar("Walls up").Size);
+		}
+
+		[Fact]
+		public void ABarLeftOfTheViewIsKeptWhenItsLinkComesIntoTheView()
+		{
+			// The view then starts on Monday 9 March: Foundations ends before it, but links to
+			// Walls up inside it; Build's other child ends before it with no such link.
+			HScrollBar horizontal = Find<HScrollBar>(chart);
+			horizontal.Value = 14 * 20;
+			chart.Refresh();
+
+			Assert.Equal(new Rectangle(146 - 280, 58, 80, 10), Bar("Foundations"));
+		}
+	}
+}
