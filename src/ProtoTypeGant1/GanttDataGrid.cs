@@ -196,7 +196,7 @@ namespace ProtoTypeGant1
 		private string hoverImageName;
 		private Hashtable images = new Hashtable();
 
-		// Shown on a collapsed summary row, and when that row is current.
+		// Shown on a collapsed summary row; SelectedImageName when that row is the current one.
 		public string NormalImageName
 		{
 			get { return normalImageName; }
@@ -209,7 +209,7 @@ namespace ProtoTypeGant1
 			set { selectedImageName = value; }
 		}
 
-		// Shown on an expanded summary row, and when that row is current.
+		// Shown on an expanded summary row; HoverImageName when that row is the current one.
 		public string DisabledImageName
 		{
 			get { return disabledImageName; }
