@@ -52,6 +52,20 @@ namespace ProtoTypeGant1
 			if (DataSource != null)
 				base.OnLeave(e);
 		}
+
+		/// <summary>
+		/// Mono's DataGrid moves to and repaints its current row on a key press, in the grid or in
+		/// its edit box, and throws while the list is empty, so keys pass it by then.
+		/// </summary>
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			return ListManager != null && ListManager.Count > 0 && base.ProcessDialogKey(keyData);
+		}
+
+		protected override bool ProcessKeyPreview(ref Message m)
+		{
+			return ListManager != null && ListManager.Count > 0 && base.ProcessKeyPreview(ref m);
+		}
 	}
 
 	/// <summary>

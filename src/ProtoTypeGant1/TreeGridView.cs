@@ -210,6 +210,13 @@ namespace ProtoTypeGant1
 				// place after rows were rebuilt.
 				cm = (CurrencyManager)this.gdvTasks.BindingContext[gdvTasks.DataSource,
 					gdvTasks.DataMember];
+				// Once the list was empty, Mono's DataGrid moves to row 0 of the refilled list
+				// before it rebuilds its rows, and throws; binding it afresh rebuilds them first.
+				if (cm.Position == -1)
+				{
+					gdvTasks.DataSource = null;
+					gdvTasks.DataSource = treeModel.VisibleRows;
+				}
 				cm.Refresh();
 			}
 		}

@@ -59,6 +59,11 @@ namespace Evverio.Tests
 				.Invoke(control, new object[] { e });
 		}
 
+		private static void Invoke(Control control, string method, object argument)
+		{
+			typeof(DataGrid).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { argument });
+		}
+
 		private static MouseEventArgs Click(int x, int y)
 		{
 			return new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
@@ -184,13 +189,25 @@ namespace Evverio.Tests
 		}
 
 		[Fact]
-		public void ClosingTheProjectEmptiesGridAndChart()
+		public void ClosingTheProjectEmptiesGridAndChartAndItOpensAgain()
 		{
 			model.Reset();
 			Application.DoEvents();
 
 			Assert.Equal(0, GridRows);
 			Assert.Equal(0, chart.Rows.Count);
+			// A key pressed in the emptied grid, or in its edit box, as Ctrl+O begins.
+			Invoke(grid, "ProcessDialogKey", Keys.Home);
+			Invoke(grid, "ProcessKeyPreview", Message.Create(grid.Handle, 0x100, (IntPtr)Keys.ControlKey, IntPtr.Zero));
+
+			string path = ProjectFileWriter.Sample();
+			panel.LoadProject(path);
+			File.Delete(path);
+			Application.DoEvents();
+			Assert.Equal(4, GridRows);
+			Assert.Equal(4, chart.Rows.Count);
+			Rectangle lastRow = grid.GetCellBounds(3, 0);
+			Assert.Equal(3, grid.HitTest(lastRow.X + 2, lastRow.Y + 2).Row);
 		}
 
 		[Fact]
