@@ -89,6 +89,10 @@ namespace ProtoTypeGant1
 				// Vertical scrolling counts rows, so LargeChange is a row count rather than
 				// pixels; HandleVerticalScroll multiplies the scroll value by rowHeight.
 				vScroll.LargeChange = dataSource.RowCount;
+				// The largest value that a click or drag reaches, Maximum - LargeChange + 1, is the
+				// row that stands first when the last row is at the bottom (0 when all rows fit).
+				vScroll.Maximum = Math.Max(0, dataSource.RowCount - (base.Height - captionHeight - dayBarHeight - hScroll.Height) / rowHeight)
+					+ Math.Max(0, dataSource.RowCount - 1);
 			}
 			// The visible window is recomputed after the scroll range changes, so it follows the
 			// current hScroll.Value and control width.

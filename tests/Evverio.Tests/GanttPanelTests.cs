@@ -188,6 +188,42 @@ namespace Evverio.Tests
 			Assert.Equal(146 - 100, Bar("Foundations").X);
 		}
 
+		/// <summary>Presses the left button at one point, moves to another and lets go there.</summary>
+		private static void Drag(Control control, int x, int y, int toY)
+		{
+			Raise(control, "OnMouseDown", Click(x, y));
+			Raise(control, "OnMouseMove", Click(x, toY));
+			Raise(control, "OnMouseUp", Click(x, toY));
+		}
+
+		[Fact]
+		public void PagingAndDraggingTheChartDownStopWithTheLastRowAtTheBottom()
+		{
+			ProjectFileWriter writer = new ProjectFileWriter();
+			for (int i = 1; i <= 30; i++)
+				writer.AddTask(i, i, 1, new DateTime(2026, 3, 2), new DateTime(2026, 3, 4), 0, "Task " + i, null, false);
+			string path = writer.Save();
+			panel.LoadProject(path);
+			File.Delete(path);
+			Application.DoEvents();
+			VScrollBar vertical = Find<VScrollBar>(chart);
+			int bottom = Find<HScrollBar>(chart).Top;
+			Rectangle firstRow = grid.GetCellBounds(0, 0);
+			int middle = vertical.Width / 2;
+
+			// Drag the thumb from the top to the end, page back up, then page down from the top.
+			foreach (int[] press in new[] { new[] { 22, vertical.Height }, new[] { 20, 20 }, new[] { vertical.Height - 20, vertical.Height - 20 } })
+			{
+				Drag(vertical, middle, press[0], press[1]);
+				int top = grid.HitTest(firstRow.X + 2, firstRow.Y + 2).Row;
+				Assert.Equal(20 + 18 + 3, Bar("Task " + (top + 1)).Y);
+				if (press[0] == 20)
+					Assert.Equal(0, top);
+				else
+					Assert.InRange(Bar("Task 30").Bottom + 4, bottom - 17, bottom);
+			}
+		}
+
 		[Fact]
 		public void ClosingTheProjectEmptiesGridAndChartAndItOpensAgain()
 		{
