@@ -1042,6 +1042,15 @@ namespace ProtoTypeGant1
 			Invalidate();
 		}
 
+		/// <summary>
+		/// Goes back to the first row, where the grid stands once a project is loaded.
+		/// </summary>
+		public void ScrollToFirstRow()
+		{
+			vScroll.Value = 0;
+			verticalOffset = 0;
+		}
+
 		public void ZoomIn()
 		{
 			if (mode != ViewMode.Day)

@@ -53,6 +53,7 @@ namespace ProtoTypeGant1
 			// itself does not rebind.
 			projectModel.LoadProject(fileName);
 			taskGridPanel.BindGrid();
+			ganttChart.ScrollToFirstRow();
 			ganttChart.Refresh();
 		}
 

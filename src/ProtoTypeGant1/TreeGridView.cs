@@ -64,7 +64,9 @@ namespace ProtoTypeGant1
 		public void BindGrid()
 		{
 			// The grid binds to the model's row list itself, so later changes show up only after
-			// the currency manager is refreshed in OnProjectChanged.
+			// the currency manager is refreshed in OnProjectChanged. Binding it afresh puts it at
+			// the first row, as the chart is put once a project is loaded.
+			gdvTasks.DataSource = null;
 			gdvTasks.DataSource = treeModel.VisibleRows;
 			CreateGridStyle();
 		}

@@ -197,31 +197,37 @@ namespace Evverio.Tests
 		}
 
 		[Fact]
-		public void PagingAndDraggingTheChartDownStopWithTheLastRowAtTheBottom()
+		public void TheChartScrollsNoFurtherThanTheLastRowAndTheGridStaysInLine()
 		{
 			ProjectFileWriter writer = new ProjectFileWriter();
 			for (int i = 1; i <= 30; i++)
 				writer.AddTask(i, i, 1, new DateTime(2026, 3, 2), new DateTime(2026, 3, 4), 0, "Task " + i, null, false);
 			string path = writer.Save();
 			panel.LoadProject(path);
-			File.Delete(path);
 			Application.DoEvents();
 			VScrollBar vertical = Find<VScrollBar>(chart);
 			int bottom = Find<HScrollBar>(chart).Top;
 			Rectangle firstRow = grid.GetCellBounds(0, 0);
-			int middle = vertical.Width / 2;
+			// The grid's top row, whose bar must stand in the chart's top row.
+			Func<int> top = () => grid.HitTest(firstRow.X + 2, firstRow.Y + 2).Row;
+			Action inLine = () => Assert.Equal(20 + 18 + 3, Bar("Task " + (top() + 1)).Y);
 
 			// Drag the thumb from the top to the end, page back up, then page down from the top.
 			foreach (int[] press in new[] { new[] { 22, vertical.Height }, new[] { 20, 20 }, new[] { vertical.Height - 20, vertical.Height - 20 } })
 			{
-				Drag(vertical, middle, press[0], press[1]);
-				int top = grid.HitTest(firstRow.X + 2, firstRow.Y + 2).Row;
-				Assert.Equal(20 + 18 + 3, Bar("Task " + (top + 1)).Y);
+				Drag(vertical, vertical.Width / 2, press[0], press[1]);
+				inLine();
 				if (press[0] == 20)
-					Assert.Equal(0, top);
+					Assert.Equal(0, top());
 				else
 					Assert.InRange(Bar("Task 30").Bottom + 4, bottom - 17, bottom);
 			}
+
+			// Opening a file again puts the grid and the chart back at the first row.
+			panel.LoadProject(path);
+			File.Delete(path);
+			Assert.Equal(0, top());
+			inLine();
 		}
 
 		[Fact]
