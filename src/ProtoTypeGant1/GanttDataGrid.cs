@@ -91,8 +91,8 @@ namespace ProtoTypeGant1
 			DataGrid grid = (DataGrid)sender;
 			DataGrid.HitTestInfo hit = grid.HitTest(e.X, e.Y);
 			// A table style that BindGrid has since replaced still listens; only the grid's own
-			// style answers.
-			if (hit.Type != DataGrid.HitTestType.Cell || !grid.TableStyles.Contains(DataGridTableStyle)
+			// style answers (Mono's TableStyles.Contains matches any style of the same name).
+			if (hit.Type != DataGrid.HitTestType.Cell || grid.TableStyles[DataGridTableStyle.MappingName] != DataGridTableStyle
 				|| DataGridTableStyle.GridColumnStyles.IndexOf(this) != hit.Column)
 				return;
 			CurrencyManager source = (CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember];

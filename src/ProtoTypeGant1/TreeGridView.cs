@@ -184,8 +184,10 @@ namespace ProtoTypeGant1
 			// The row index refers to the current visible list, so it has to be read before
 			// ToggleExpanded rebuilds that list.
 			TaskRow row = (TaskRow)((ArrayList)gdvTasks.DataSource)[e.rowIndex];
-			treeModel.ToggleExpanded(row.ID);
+			// The clicked row is made current first: on the refresh the grid brings its current row
+			// into view, which would otherwise move it away from the chart's rows.
 			gdvTasks.CurrentCell = new DataGridCell(e.rowIndex, e.columnIndex);
+			treeModel.ToggleExpanded(row.ID);
 		}
 
 		public void SetProject(ref ProjectModel treeModel)

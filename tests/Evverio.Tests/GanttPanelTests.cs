@@ -201,7 +201,7 @@ namespace Evverio.Tests
 		{
 			ProjectFileWriter writer = new ProjectFileWriter();
 			for (int i = 1; i <= 30; i++)
-				writer.AddTask(i, i, 1, new DateTime(2026, 3, 2), new DateTime(2026, 3, 4), 0, "Task " + i, null, false);
+				writer.AddTask(i, i, i == 22 ? 2 : 1, new DateTime(2026, 3, 2), new DateTime(2026, 3, 4), 0, "Task " + i, null, false);
 			string path = writer.Save();
 			panel.LoadProject(path);
 			Application.DoEvents();
@@ -222,6 +222,12 @@ namespace Evverio.Tests
 				else
 					Assert.InRange(Bar("Task 30").Bottom + 4, bottom - 17, bottom);
 			}
+
+			// Collapsing Task 21 down there, with the file opened a second time.
+			Rectangle cell = grid.GetCellBounds(20, 2);
+			Raise(grid, "OnMouseDown", Click(cell.X + 2 + 12 + 8, cell.Y + cell.Height / 2));
+			Assert.Equal(29, GridRows);
+			inLine();
 
 			// Opening a file again puts the grid and the chart back at the first row.
 			panel.LoadProject(path);
