@@ -44,27 +44,36 @@ namespace ProtoTypeGant1
 		}
 
 		/// <summary>
-		/// Mono's DataGrid ends the current edit of its list when it loses focus, and throws while
-		/// no project is bound, so the grid leaves quietly then.
+		/// Mono's DataGrid ends the current edit of its list when it loses focus, and moves to and
+		/// repaints its current row on a click or a key press, in the grid or in its edit box; each
+		/// throws while no project is bound or its list is empty (after Close, or with the rows left
+		/// from a file that failed to load), so the grid lets them pass then.
 		/// </summary>
+		private bool HasRows
+		{
+			get { return ListManager != null && ListManager.Count > 0; }
+		}
+
 		protected override void OnLeave(EventArgs e)
 		{
-			if (DataSource != null)
+			if (HasRows)
 				base.OnLeave(e);
 		}
 
-		/// <summary>
-		/// Mono's DataGrid moves to and repaints its current row on a key press, in the grid or in
-		/// its edit box, and throws while the list is empty, so keys pass it by then.
-		/// </summary>
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			if (HasRows)
+				base.OnMouseDown(e);
+		}
+
 		protected override bool ProcessDialogKey(Keys keyData)
 		{
-			return ListManager != null && ListManager.Count > 0 && base.ProcessDialogKey(keyData);
+			return HasRows && base.ProcessDialogKey(keyData);
 		}
 
 		protected override bool ProcessKeyPreview(ref Message m)
 		{
-			return ListManager != null && ListManager.Count > 0 && base.ProcessKeyPreview(ref m);
+			return HasRows && base.ProcessKeyPreview(ref m);
 		}
 	}
 

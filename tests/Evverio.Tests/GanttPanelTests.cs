@@ -259,6 +259,20 @@ namespace Evverio.Tests
 		}
 
 		[Fact]
+		public void ABadFileIsRefusedAndTheGridStillTakesClicks()
+		{
+			string path = Path.GetTempFileName();
+			File.WriteAllText(path, "not a project");
+			Assert.ThrowsAny<Exception>(() => panel.LoadProject(path));
+			File.Delete(path);
+
+			// The grid still holds the rows of the last file: a click on one, then focus leaving.
+			Rectangle cell = grid.GetCellBounds(0, 2);
+			Raise(grid, "OnMouseDown", Click(cell.X + 2 + 12 + 8, cell.Y + cell.Height / 2));
+			Raise(grid, "OnLeave", EventArgs.Empty);
+		}
+
+		[Fact]
 		public void BarsTakeTheirHeightFromTheirKind()
 		{
 			// Rows of 17 pixels: a milestone is 80% high and as wide, a task 60%, a summary 30%.
