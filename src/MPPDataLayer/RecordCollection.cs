@@ -138,9 +138,8 @@ namespace MPPDataLayer
                 Hashtable varData = ReadVarData(ref parDirectory);
                 foreach (IRecord record in records)
                 {
-                    // Assumes every record's id has an entry in varData; a missing id yields null
-                    // and the foreach throws.
-                    foreach (FieldEntry entry in (ArrayList)varData[record.UniqueId])
+                    // A record whose id has no entry in varData has no variable fields stored.
+                    foreach (FieldEntry entry in (ArrayList)varData[record.UniqueId] ?? new ArrayList())
                     {
                         record.SetFieldData(entry.FieldType, entry.FieldData);
                     }

@@ -69,6 +69,8 @@ namespace Evverio.Tests
 			ProjectFileWriter writer = new ProjectFileWriter();
 			writer.Resources.AddRecord(ProjectFileWriter.ResourceRecord(1, 1), 0);
 			writer.Resources.AddRecord(ProjectFileWriter.ResourceRecord(2, 2), 0);
+			// Resource 3 has no variable fields stored at all.
+			writer.Resources.AddRecord(ProjectFileWriter.ResourceRecord(3, 3), 0);
 			writer.Resources.AddField(2, 1, Unicode("Bob"));
 			writer.Resources.AddField(1, 1, Unicode("Alice"));
 			writer.Resources.AddField(2, 2, Unicode("Bricklayer"));
@@ -79,6 +81,8 @@ namespace Evverio.Tests
 			Assert.Equal("", records[0].Description);
 			Assert.Equal("Bob", records[1].Label);
 			Assert.Equal("Bricklayer", records[1].Description);
+			Assert.Equal(3, records[2].ResourceId);
+			Assert.Equal("", records[2].Label);
 		}
 
 		[Fact]
