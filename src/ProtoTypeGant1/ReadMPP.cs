@@ -199,31 +199,37 @@ namespace ProtoTypeGant1
 			this.Reset(false);
 
 			Storage.DataStorage dsa = new Storage.DataStorage(fileName);
-			Storage.DataStorage root = dsa.GetDataReader("   19"); //get first data reader for the tree structure
-			Storage.DataStorage dir = null;
+			try
+			{
+				Storage.DataStorage root = dsa.GetDataReader("   19"); //get first data reader for the tree structure
+				Storage.DataStorage dir = null;
 
-			dir = root.GetDataReader("TBkndTask");
+				dir = root.GetDataReader("TBkndTask");
 			
-			//generate the tasks array first
-			_mppTasks = new MPPDataLayer.RecordCollection(dir);
-			// Each reader is disposed once its collection is built, and the root and file readers
-			// are disposed after all four tables.
-			dir.Dispose();
+				//generate the tasks array first
+				_mppTasks = new MPPDataLayer.RecordCollection(dir);
+				// Each reader is disposed once its collection is built, the root reader after all
+				// four tables, and the file reader then or when a table fails to load.
+				dir.Dispose();
 
-			dir = root.GetDataReader("TBkndRsc");
-			this._mppResources = new MPPDataLayer.RecordCollection(dir);
-			dir.Dispose();
+				dir = root.GetDataReader("TBkndRsc");
+				this._mppResources = new MPPDataLayer.RecordCollection(dir);
+				dir.Dispose();
 
-			dir = root.GetDataReader("TBkndAssn");
-			this._mppResourceAss = new MPPDataLayer.RecordCollection(dir);
-			dir.Dispose();
+				dir = root.GetDataReader("TBkndAssn");
+				this._mppResourceAss = new MPPDataLayer.RecordCollection(dir);
+				dir.Dispose();
 
-			dir = root.GetDataReader("TBkndCons");
-			this._mppConstraints = new MPPDataLayer.RecordCollection(dir);
-			dir.Dispose();
+				dir = root.GetDataReader("TBkndCons");
+				this._mppConstraints = new MPPDataLayer.RecordCollection(dir);
+				dir.Dispose();
 
-			root.Dispose();
-			dsa.Dispose();
+				root.Dispose();
+			}
+			finally
+			{
+				dsa.Dispose();
+			}
 
 			foreach (MPPDataLayer.TaskRecord t in _mppTasks)//foreach Task 
 			{
