@@ -125,8 +125,9 @@ namespace ProtoTypeGant1
 			rows.Items.Clear();
 			currentRow = 0;
 			// visibleStart and visibleEnd are computed from the old start here, before start is
-			// recomputed below. The visibility tests in LayoutTaskBars therefore use the window
-			// from the previous layout.
+			// recomputed below; when start changes, the bars are laid out once more against the
+			// new one.
+			System.DateTime laidOutStart = start;
 			visibleStart = GetVisibleStartDate();
 			visibleEnd = GetVisibleEndDate(visibleStart);
 			// Both ends start at the current time, so an empty data source still gives a range
@@ -152,6 +153,14 @@ namespace ProtoTypeGant1
 			// edges. This overwrites any value set through StartDate or EndDate.
 			start = minDate.AddDays(-7);
 			finish = maxDate.AddDays(7);
+			if (start != laidOutStart && dataSource != null && dataSource.RenderItems.Count > 0)
+			{
+				rows.Items.Clear();
+				currentRow = 0;
+				visibleStart = GetVisibleStartDate();
+				visibleEnd = GetVisibleEndDate(visibleStart);
+				LayoutTaskBars();
+			}
 		}
 
 		/// <summary>

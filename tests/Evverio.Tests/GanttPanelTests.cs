@@ -114,6 +114,28 @@ namespace Evverio.Tests
 		}
 
 		[Fact]
+		public void CollapsingASummaryLaysTheBarsOutAgainstTheNewStart()
+		{
+			// The summary starts a week after its child, so hiding the child moves the chart's
+			// start on by a week.
+			DateTime monday = new DateTime(2026, 3, 2, 8, 0, 0);
+			ProjectFileWriter writer = new ProjectFileWriter();
+			writer.AddTask(1, 1, 1, monday.AddDays(7), monday.AddDays(11), 0, "Summary", null, false);
+			writer.AddTask(2, 2, 2, monday, monday.AddDays(4), 0, "Child", null, false);
+			writer.AddTask(3, 3, 1, monday.AddDays(14), monday.AddDays(18), 0, "Later", null, false);
+			string path = writer.Save();
+			panel.LoadProject(path);
+			File.Delete(path);
+			Assert.Equal(146 + 7 * 20, Bar("Summary").X);
+
+			Rectangle cell = grid.GetCellBounds(0, 2);
+			Raise(grid, "OnMouseDown", Click(cell.X + 2 + 12 + 8, cell.Y + cell.Height / 2));
+
+			Assert.Equal(146, Bar("Summary").X);
+			Assert.Equal(146 + 7 * 20, Bar("Later").X);
+		}
+
+		[Fact]
 		public void ClickingTheNoteIconShowsTheTasksNotes()
 		{
 			string shownTitle = null;
