@@ -86,13 +86,13 @@ namespace ProtoTypeGant1
 			vScroll.Minimum = 0;
 			if (dataSource != null)
 			{
-				// Vertical scrolling counts rows, so LargeChange is a row count rather than
-				// pixels; HandleVerticalScroll multiplies the scroll value by rowHeight.
-				vScroll.LargeChange = dataSource.RowCount;
+				// Vertical scrolling counts rows, so LargeChange is the count of rows the chart
+				// shows rather than pixels; HandleVerticalScroll multiplies the scroll value by
+				// rowHeight.
+				vScroll.LargeChange = Math.Max(1, (base.Height - captionHeight - dayBarHeight - hScroll.Height) / rowHeight);
 				// The largest value that a click or drag reaches, Maximum - LargeChange + 1, is the
-				// row that stands first when the last row is at the bottom (0 when all rows fit).
-				vScroll.Maximum = Math.Max(0, dataSource.RowCount - (base.Height - captionHeight - dayBarHeight - hScroll.Height) / rowHeight)
-					+ Math.Max(0, dataSource.RowCount - 1);
+				// row that stands first when the last row is at the bottom.
+				vScroll.Maximum = Math.Max(0, dataSource.RowCount - 1);
 			}
 			// The visible window is recomputed after the scroll range changes, so it follows the
 			// current hScroll.Value and control width.

@@ -259,6 +259,29 @@ namespace Evverio.Tests
 		}
 
 		[Fact]
+		public void AClickOnTheTrackScrollsTheChartAndTheGridByOnePage()
+		{
+			ProjectFileWriter writer = new ProjectFileWriter();
+			for (int i = 1; i <= 60; i++)
+				writer.AddTask(i, i, 1, new DateTime(2026, 3, 2), new DateTime(2026, 3, 4), 0, "Task " + i, null, false);
+			string path = writer.Save();
+			panel.LoadProject(path);
+			File.Delete(path);
+			VScrollBar vertical = Find<VScrollBar>(chart);
+			int bottom = Find<HScrollBar>(chart).Top;
+			int shown = 0;
+			while (shown < 60 && Bar("Task " + (shown + 1)).Bottom + 4 <= bottom)
+				shown++;
+
+			Drag(vertical, vertical.Width / 2, vertical.Height - 20, vertical.Height - 20);
+
+			// The row below the last one shown now stands at the top, in the grid too.
+			Assert.Equal(20 + 18 + 3, Bar("Task " + (shown + 1)).Y);
+			Rectangle firstRow = grid.GetCellBounds(0, 0);
+			Assert.Equal(shown, grid.HitTest(firstRow.X + 2, firstRow.Y + 2).Row);
+		}
+
+		[Fact]
 		public void ClosingTheProjectEmptiesGridAndChartAndItOpensAgain()
 		{
 			model.Reset();
