@@ -63,6 +63,7 @@ namespace ProtoTypeGant1
 		private System.Windows.Forms.HScrollBar hScroll;
 		private System.Drawing.Bitmap waterMark;
 		private static readonly System.Drawing.Font font = new System.Drawing.Font("Tahoma", 8f, FontStyle.Regular);
+		private static readonly System.Drawing.Font boldFont = new System.Drawing.Font("Tahoma", 8f, FontStyle.Bold);
 
 		private void UpdateLayout()
 		{
@@ -413,7 +414,7 @@ namespace ProtoTypeGant1
 					continue;
 				}
 				StringBuilder text = new StringBuilder();
-				SolidBrush textBrush = new SolidBrush(Color.Black);
+				Brush textBrush = Brushes.Black;
 				if (item.Row.State == TaskKind.Milestone)
 				{
 					text.Append("Milestone\r\n");
@@ -439,8 +440,8 @@ namespace ProtoTypeGant1
 				{
 					Rectangle box = new Rectangle(mouseX + 20, mouseY + 20, width, height);
 					box.Inflate(2, 2);
-					graphics.FillRectangle(new SolidBrush(Color.Cornsilk), box);
-					graphics.DrawRectangle(new Pen(Color.Black), box);
+					graphics.FillRectangle(Brushes.Cornsilk, box);
+					graphics.DrawRectangle(Pens.Black, box);
 					graphics.DrawString(text.ToString(), font, textBrush, new Point(mouseX + 20, mouseY + 20));
 					break;
 				}
@@ -451,8 +452,8 @@ namespace ProtoTypeGant1
 				}
 				Rectangle altBox = new Rectangle(mouseX - width - 20, mouseY - height - 20, width, height);
 				altBox.Inflate(2, 2);
-				graphics.FillRectangle(new SolidBrush(Color.Cornsilk), altBox);
-				graphics.DrawRectangle(new Pen(Color.Black), altBox);
+				graphics.FillRectangle(Brushes.Cornsilk, altBox);
+				graphics.DrawRectangle(Pens.Black, altBox);
 				graphics.DrawString(text.ToString(), font, textBrush, new Point(mouseX - width - 20, mouseY - height - 20));
 				break;
 			}
@@ -515,8 +516,9 @@ namespace ProtoTypeGant1
 			while (day < visibleEnd)
 			{
 				captionCounter++;
-				Pen pen = new Pen(new SolidBrush(gridColor), 1f);
+				Pen pen = new Pen(gridColor, 1f);
 				SolidBrush textBrush = new SolidBrush(captionTextColor);
+				SolidBrush cellBrush = new SolidBrush(captionBackColor);
 				int groupWidth = dayWidth * cellsPerGroup;
 				// The gradient rectangle is anchored at x = 0 rather than at the caption, so the
 				// gradient is vertical (90 degrees) and only its height matters.
@@ -526,7 +528,7 @@ namespace ProtoTypeGant1
 				StringFormat format = new StringFormat();
 				format.Alignment = StringAlignment.Center;
 				format.LineAlignment = StringAlignment.Center;
-				graphics.DrawString(day.ToString("ddd dd MMM"), new Font("Tahoma", 8f, FontStyle.Bold), textBrush, new RectangleF(x, 0, groupWidth, captionHeight), format);
+				graphics.DrawString(day.ToString("ddd dd MMM"), boldFont, textBrush, new RectangleF(x, 0, groupWidth, captionHeight), format);
 
 				int cellOffset = 0;
 				for (int index = 0; index < cellsPerGroup; index++)
@@ -551,10 +553,15 @@ namespace ProtoTypeGant1
 							cellOffset = dayWidth * 3;
 							break;
 					}
-					graphics.FillRectangle(new SolidBrush(captionBackColor), x + cellOffset, captionHeight, dayWidth, dayBarHeight);
+					graphics.FillRectangle(cellBrush, x + cellOffset, captionHeight, dayWidth, dayBarHeight);
 					graphics.DrawRectangle(pen, x + cellOffset, captionHeight, dayWidth, dayBarHeight);
-					graphics.DrawString(text, new Font("Tahoma", 8f, FontStyle.Bold), textBrush, new RectangleF(x + cellOffset, captionHeight, dayWidth, dayBarHeight), format);
+					graphics.DrawString(text, boldFont, textBrush, new RectangleF(x + cellOffset, captionHeight, dayWidth, dayBarHeight), format);
 				}
+				pen.Dispose();
+				textBrush.Dispose();
+				cellBrush.Dispose();
+				captionBrush.Dispose();
+				format.Dispose();
 				x += groupWidth;
 				day = day.AddDays(1);
 			}
@@ -580,22 +587,26 @@ namespace ProtoTypeGant1
 			// The +1 keeps the grid one pixel below the day bar border.
 			int gridTop = captionHeight + dayBarHeight + 1;
 			System.DateTime day = visibleStart;
-			Pen separatorPen = new Pen(new SolidBrush(weekSeparatorColor), 1f);
+			Pen separatorPen = new Pen(weekSeparatorColor, 1f);
+			SolidBrush alternateBrush = new SolidBrush(alternateBackColor);
+			SolidBrush rowBrush = new SolidBrush(ganttBackColor);
+			Pen rowPen = new Pen(rowLineColor);
+			SolidBrush weekendBrush = new SolidBrush(weekendColor);
 
 			for (int row = 0; row < rowCount; row++)
 			{
 				int y = gridTop + rowHeight * row - verticalOffset;
 				if (row % 2 != 0)
 				{
-					graphics.FillRectangle(new SolidBrush(alternateBackColor), 0, y, base.Width, rowHeight);
+					graphics.FillRectangle(alternateBrush, 0, y, base.Width, rowHeight);
 				}
 				else
 				{
-					graphics.FillRectangle(new SolidBrush(ganttBackColor), 0, y, base.Width, rowHeight);
+					graphics.FillRectangle(rowBrush, 0, y, base.Width, rowHeight);
 				}
 				if (fillRows)
 				{
-					graphics.DrawLine(new Pen(rowLineColor), 0, y, base.Width, y);
+					graphics.DrawLine(rowPen, 0, y, base.Width, y);
 				}
 			}
 
@@ -606,7 +617,7 @@ namespace ProtoTypeGant1
 				{
 					if (fillWeekEnds && (day.DayOfWeek == System.DayOfWeek.Saturday || day.DayOfWeek == System.DayOfWeek.Sunday))
 					{
-						graphics.FillRectangle(new SolidBrush(weekendColor), x + dayWidth * cell, gridTop + 1 - verticalOffset, dayWidth, gridHeight);
+						graphics.FillRectangle(weekendBrush, x + dayWidth * cell, gridTop + 1 - verticalOffset, dayWidth, gridHeight);
 					}
 				}
 				graphics.DrawLine(separatorPen, x, gridTop - verticalOffset, x, gridTop + gridHeight - verticalOffset);
@@ -623,6 +634,11 @@ namespace ProtoTypeGant1
 				}
 			}
 			graphics.DrawLine(separatorPen, 0, gridTop + gridHeight - verticalOffset, base.Width, gridTop + gridHeight - verticalOffset);
+			separatorPen.Dispose();
+			alternateBrush.Dispose();
+			rowBrush.Dispose();
+			rowPen.Dispose();
+			weekendBrush.Dispose();
 		}
 
 		/// <summary>
@@ -632,6 +648,7 @@ namespace ProtoTypeGant1
 		private void PaintTasks(Graphics graphics)
 		{
 			GraphicsContainer container = graphics.BeginContainer();
+			Pen borderPen = new Pen(taskBorderColor, 1f);
 			foreach (RenderItem item in rows)
 			{
 				if (item.Row.State == TaskKind.Milestone)
@@ -641,7 +658,7 @@ namespace ProtoTypeGant1
 				else if (item.Row.State == TaskKind.Summary)
 				{
 					Rectangle bar = item.Bounds;
-					graphics.FillRectangle(new SolidBrush(Color.Black), bar);
+					graphics.FillRectangle(Brushes.Black, bar);
 					int padding = (rowHeight - bar.Height) / 2;
 					// Cap size depends on dayBarHeight and the bar's vertical padding. With
 					// dayBarHeight 15 and padding 7 the caps are 3 pixels.
@@ -654,21 +671,24 @@ namespace ProtoTypeGant1
 					leftCap[0] = new Point(leftCorner.X - capSize, bar.Y + bar.Height);
 					leftCap[1] = new Point(leftCorner.X + capSize, bar.Y + bar.Height);
 					leftCap[2] = new Point(leftCorner.X, bar.Y + bar.Height + capSize);
-					graphics.FillPolygon(new SolidBrush(Color.Black), leftCap);
-					graphics.FillRectangle(new SolidBrush(Color.Black), leftCap[0].X, bar.Y, leftCap[1].X - leftCap[0].X, bar.Height);
+					graphics.FillPolygon(Brushes.Black, leftCap);
+					graphics.FillRectangle(Brushes.Black, leftCap[0].X, bar.Y, leftCap[1].X - leftCap[0].X, bar.Height);
 
 					Point rightCorner = new Point(bar.X + bar.Width, bar.Y + bar.Height);
 					Point[] rightCap = new Point[3];
 					rightCap[0] = new Point(rightCorner.X - capSize, bar.Y + bar.Height);
 					rightCap[1] = new Point(rightCorner.X + capSize, bar.Y + bar.Height);
 					rightCap[2] = new Point(rightCorner.X, bar.Y + bar.Height + capSize);
-					graphics.FillPolygon(new SolidBrush(Color.Black), rightCap);
-					graphics.FillRectangle(new SolidBrush(Color.Black), rightCap[0].X, bar.Y, rightCap[1].X - rightCap[0].X, bar.Height);
+					graphics.FillPolygon(Brushes.Black, rightCap);
+					graphics.FillRectangle(Brushes.Black, rightCap[0].X, bar.Y, rightCap[1].X - rightCap[0].X, bar.Height);
 				}
 				else
 				{
-					graphics.FillRectangle(new LinearGradientBrush(item.Bounds, taskBackColor, taskBackColor2, 270f, true), item.Bounds);
-					graphics.DrawRectangle(new Pen(taskBorderColor, 1f), item.Bounds);
+					using (LinearGradientBrush barBrush = new LinearGradientBrush(item.Bounds, taskBackColor, taskBackColor2, 270f, true))
+					{
+						graphics.FillRectangle(barBrush, item.Bounds);
+					}
+					graphics.DrawRectangle(borderPen, item.Bounds);
 					// OutlineLevel is used as a percentage, so 50 fills half the width. The progress strip
 					// is the middle third of the bar's height.
 					float progressWidth = item.Bounds.Width / 100f * item.Row.OutlineLevel;
@@ -677,7 +697,7 @@ namespace ProtoTypeGant1
 					progress.Height = (int)progressHeight;
 					progress.Width = (int)progressWidth;
 					progress.Y = progress.Y + (int)progressHeight;
-					graphics.FillRectangle(new SolidBrush(Color.Black), progress);
+					graphics.FillRectangle(Brushes.Black, progress);
 				}
 
 				// The label is drawn 20 pixels to the right of the bar's right edge. Items with an
@@ -688,8 +708,9 @@ namespace ProtoTypeGant1
 				}
 				Rectangle labelArea = item.Bounds;
 				labelArea.X = item.Bounds.Right + 20;
-				graphics.DrawString(item.Row.ResourceName, new Font("Tahoma", 8f, FontStyle.Bold), new SolidBrush(Color.Black), labelArea.X, labelArea.Y);
+				graphics.DrawString(item.Row.ResourceName, boldFont, Brushes.Black, labelArea.X, labelArea.Y);
 			}
+			borderPen.Dispose();
 			graphics.EndContainer(container);
 		}
 
@@ -704,12 +725,12 @@ namespace ProtoTypeGant1
 				return;
 			}
 			AssignmentBase[] assignments = dataSource.AssignmentViews;
+			Pen pen = new Pen(Color.Blue);
+			pen.Width = 1f;
 			for (int index = 0; index < assignments.Length; index++)
 			{
 				AssignmentBase assignment = assignments[index];
 				int gap = 5;
-				Pen pen = new Pen(Color.Blue);
-				pen.Width = 1f;
 				RenderItem predecessor = rows.FindByKey(assignment.TaskId);
 				if (predecessor == null)
 				{
@@ -738,6 +759,7 @@ namespace ProtoTypeGant1
 						break;
 				}
 			}
+			pen.Dispose();
 		}
 
 		private void DrawStartToFinishLink(Graphics graphics, Pen pen, RenderItem predecessor, RenderItem successor, int gap)
@@ -833,7 +855,10 @@ namespace ProtoTypeGant1
 			points[0] = new Point(tip.X, tip.Y);
 			points[1] = new Point(tip.X - halfWidth, tip.Y - height);
 			points[2] = new Point(tip.X + halfWidth, tip.Y - height);
-			graphics.FillPolygon(new SolidBrush(color), points);
+			using (SolidBrush brush = new SolidBrush(color))
+			{
+				graphics.FillPolygon(brush, points);
+			}
 		}
 
 		private void DrawRightArrow(Graphics graphics, Point tip, Color color)
@@ -844,7 +869,10 @@ namespace ProtoTypeGant1
 			points[0] = new Point(tip.X, tip.Y);
 			points[1] = new Point(tip.X - length, tip.Y - halfHeight);
 			points[2] = new Point(tip.X - length, tip.Y + length);
-			graphics.FillPolygon(new SolidBrush(color), points);
+			using (SolidBrush brush = new SolidBrush(color))
+			{
+				graphics.FillPolygon(brush, points);
+			}
 		}
 
 		private void DrawLeftArrow(Graphics graphics, Point tip, Color color)
@@ -855,7 +883,10 @@ namespace ProtoTypeGant1
 			points[0] = new Point(tip.X, tip.Y);
 			points[1] = new Point(tip.X + length, tip.Y - halfHeight);
 			points[2] = new Point(tip.X + length, tip.Y + length);
-			graphics.FillPolygon(new SolidBrush(color), points);
+			using (SolidBrush brush = new SolidBrush(color))
+			{
+				graphics.FillPolygon(brush, points);
+			}
 		}
 
 		/// <summary>
@@ -868,24 +899,34 @@ namespace ProtoTypeGant1
 			points[1] = new Point(bounds.Right, bounds.Top + bounds.Height / 2);
 			points[2] = new Point(bounds.Left + bounds.Width / 2, bounds.Bottom);
 			points[3] = new Point(bounds.Left, bounds.Top + bounds.Height / 2);
-			graphics.FillPolygon(new SolidBrush(color), points);
+			using (SolidBrush brush = new SolidBrush(color))
+			{
+				graphics.FillPolygon(brush, points);
+			}
 		}
 
 		private void PaintBackground(Graphics graphics)
 		{
-			graphics.FillRectangle(new SolidBrush(backgroundColor), 0, 0, base.Width, base.Height);
+			using (SolidBrush brush = new SolidBrush(backgroundColor))
+			{
+				graphics.FillRectangle(brush, 0, 0, base.Width, base.Height);
+			}
 		}
 
 		/// <summary>
-		/// The watermark is loaded from an embedded resource on first use and cached. A missing
-		/// resource makes the stream null and the Bitmap constructor throws.
+		/// The watermark is loaded from an embedded resource on first use and cached as a copy, since
+		/// a bitmap read from a stream needs that stream for its lifetime. A missing resource makes
+		/// the stream null and the Bitmap constructor throws.
 		/// </summary>
 		private void PaintWatermark(Graphics graphics)
 		{
 			if (waterMark == null)
 			{
 				System.IO.Stream stream = base.GetType().Assembly.GetManifestResourceStream("Evverio.Gant.watermark.png");
-				waterMark = new System.Drawing.Bitmap(stream);
+				using (System.Drawing.Bitmap loaded = new System.Drawing.Bitmap(stream))
+				{
+					waterMark = new System.Drawing.Bitmap(loaded);
+				}
 				stream.Close();
 			}
 			// Drawn at the bottom-right corner, inside the clip set by OnPaint.
@@ -903,23 +944,29 @@ namespace ProtoTypeGant1
 			while (week < visibleEnd)
 			{
 				captionCounter++;
-				Pen pen = new Pen(new SolidBrush(gridColor), 1f);
+				Pen pen = new Pen(gridColor, 1f);
 				SolidBrush textBrush = new SolidBrush(captionTextColor);
+				SolidBrush cellBrush = new SolidBrush(captionBackColor);
 				LinearGradientBrush captionBrush = new LinearGradientBrush(new Rectangle(0, 0, dayWidth * 7, captionHeight), captionBackColor, captionBackColor2, 90f, true);
 				graphics.FillRectangle(captionBrush, x, 0, dayWidth * 7, captionHeight);
 				graphics.DrawRectangle(pen, x, 0, dayWidth * 7, captionHeight);
 				StringFormat format = new StringFormat();
 				format.Alignment = StringAlignment.Center;
 				format.LineAlignment = StringAlignment.Center;
-				graphics.DrawString(week.ToString("dd-MMM-yyyy"), new Font("Tahoma", 8f, FontStyle.Bold), textBrush, new RectangleF(x, 0, dayWidth * 7, captionHeight), format);
+				graphics.DrawString(week.ToString("dd-MMM-yyyy"), boldFont, textBrush, new RectangleF(x, 0, dayWidth * 7, captionHeight), format);
 
 				for (int index = 0; index < 7; index++)
 				{
 					int cellOffset = dayWidth * index;
-					graphics.FillRectangle(new SolidBrush(captionBackColor), x + cellOffset, captionHeight, dayWidth, dayBarHeight);
+					graphics.FillRectangle(cellBrush, x + cellOffset, captionHeight, dayWidth, dayBarHeight);
 					graphics.DrawRectangle(pen, x + cellOffset, captionHeight, dayWidth, dayBarHeight);
-					graphics.DrawString(dayNames[index], new Font("Tahoma", 8f, FontStyle.Bold), textBrush, new RectangleF(x + cellOffset, captionHeight, dayWidth, dayBarHeight), format);
+					graphics.DrawString(dayNames[index], boldFont, textBrush, new RectangleF(x + cellOffset, captionHeight, dayWidth, dayBarHeight), format);
 				}
+				pen.Dispose();
+				textBrush.Dispose();
+				cellBrush.Dispose();
+				captionBrush.Dispose();
+				format.Dispose();
 				x += dayWidth * 7;
 				week = week.AddDays(7);
 			}
@@ -940,22 +987,27 @@ namespace ProtoTypeGant1
 			int gridHeight = rowCount * rowHeight;
 			int gridTop = captionHeight + dayBarHeight + 1;
 			System.DateTime week = visibleStart;
-			Pen separatorPen = new Pen(new SolidBrush(weekSeparatorColor), 1f);
+			Pen columnPen = new Pen(verticalGridColor);
+			Pen separatorPen = new Pen(weekSeparatorColor, 1f);
+			SolidBrush alternateBrush = new SolidBrush(alternateBackColor);
+			SolidBrush rowBrush = new SolidBrush(ganttBackColor);
+			Pen rowPen = new Pen(rowLineColor);
+			SolidBrush weekendBrush = new SolidBrush(weekendColor);
 
 			for (int row = 0; row < rowCount; row++)
 			{
 				int y = gridTop + rowHeight * row - verticalOffset;
 				if (row % 2 != 0)
 				{
-					graphics.FillRectangle(new SolidBrush(alternateBackColor), 0, y, base.Width, rowHeight);
+					graphics.FillRectangle(alternateBrush, 0, y, base.Width, rowHeight);
 				}
 				else
 				{
-					graphics.FillRectangle(new SolidBrush(ganttBackColor), 0, y, base.Width, rowHeight);
+					graphics.FillRectangle(rowBrush, 0, y, base.Width, rowHeight);
 				}
 				if (fillRows)
 				{
-					graphics.DrawLine(new Pen(rowLineColor), 0, y, base.Width, y);
+					graphics.DrawLine(rowPen, 0, y, base.Width, y);
 				}
 			}
 
@@ -969,15 +1021,15 @@ namespace ProtoTypeGant1
 					int dayX = x + dayWidth * weekday;
 					if (fillWeekEnds && weekday >= 5)
 					{
-						graphics.FillRectangle(new SolidBrush(weekendColor), dayX, gridTop + 1 - verticalOffset, dayWidth, gridHeight);
+						graphics.FillRectangle(weekendBrush, dayX, gridTop + 1 - verticalOffset, dayWidth, gridHeight);
 					}
 					if (weekday == 6)
 					{
-						graphics.DrawLine(new Pen(verticalGridColor), dayX, gridTop - verticalOffset, dayX, gridTop + gridHeight - verticalOffset);
+						graphics.DrawLine(columnPen, dayX, gridTop - verticalOffset, dayX, gridTop + gridHeight - verticalOffset);
 					}
 					if (fillColumns && weekday < 6)
 					{
-						graphics.DrawLine(new Pen(verticalGridColor), dayX, gridTop - verticalOffset, dayX, gridTop + gridHeight - verticalOffset);
+						graphics.DrawLine(columnPen, dayX, gridTop - verticalOffset, dayX, gridTop + gridHeight - verticalOffset);
 					}
 				}
 				x += dayWidth * 7;
@@ -993,6 +1045,12 @@ namespace ProtoTypeGant1
 				}
 			}
 			graphics.DrawLine(separatorPen, 0, gridTop + gridHeight - verticalOffset, base.Width, gridTop + gridHeight - verticalOffset);
+			separatorPen.Dispose();
+			alternateBrush.Dispose();
+			rowBrush.Dispose();
+			rowPen.Dispose();
+			weekendBrush.Dispose();
+			columnPen.Dispose();
 		}
 
 		protected override void Dispose( bool disposing )

@@ -251,7 +251,8 @@ namespace ProtoTypeGant1
 			if (image == null)
 			{
 				Stream stream = GetType().Assembly.GetManifestResourceStream(name);
-				image = new Bitmap(stream);
+				using (Bitmap loaded = new Bitmap(stream))
+					image = new Bitmap(loaded);
 				stream.Close();
 				images[name] = image;
 			}

@@ -89,18 +89,22 @@ namespace ProtoTypeGant1
 			buttonCol.MappingName = "Icons";
 			buttonCol.Width = 50;
 
-			// Each resource stream is closed right after its bitmap is built; the ids 1 to 3 must
+			// Each resource stream is closed right after a copy of its bitmap is built, since a
+			// bitmap read from a stream needs that stream for its lifetime; the ids 1 to 3 must
 			// match the digits CollectRows writes into a row's Icons text.
 			Stream stream = GetType().Assembly.GetManifestResourceStream("Evverio.Gant.note.jpg");
-			buttonCol.RegisterBitmap(1, new Bitmap(stream));  
+			using (Bitmap loaded = new Bitmap(stream))
+				buttonCol.RegisterBitmap(1, new Bitmap(loaded));
 			stream.Close();
 
 			stream = GetType().Assembly.GetManifestResourceStream("Evverio.Gant.tick.jpg");
-			buttonCol.RegisterBitmap(2, new Bitmap(stream));  
+			using (Bitmap loaded = new Bitmap(stream))
+				buttonCol.RegisterBitmap(2, new Bitmap(loaded));
 			stream.Close();
 
 			stream = GetType().Assembly.GetManifestResourceStream("Evverio.Gant.constraint.jpg");
-			buttonCol.RegisterBitmap(3, new Bitmap(stream));  
+			using (Bitmap loaded = new Bitmap(stream))
+				buttonCol.RegisterBitmap(3, new Bitmap(loaded));
 			stream.Close();
 
 			tableStyle.GridColumnStyles.Add(buttonCol);
@@ -242,6 +246,7 @@ namespace ProtoTypeGant1
 			formDetails.Text = string.Format("{0} - Notes", row.TaskName);
 			formDetails.NotesRtf = row.Task.Note;
 			formDetails.ShowDialog(this.ParentForm);
+			formDetails.Dispose();
 		}
 	}
 
