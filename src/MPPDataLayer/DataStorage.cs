@@ -31,7 +31,7 @@ namespace Storage
         /// <summary>
         /// The storage's name, which tells RecordFactory the record type.
         /// </summary>
-        public string rc
+        public string Name
         {
             get { return storage.EntryInfo.Name; }
         }
@@ -39,7 +39,7 @@ namespace Storage
         /// <summary>
         /// A seekable stream over the child stream of that name.
         /// </summary>
-        public Stream la(string name)
+        public Stream OpenStream(string name)
         {
             return storage.OpenStream(name);
         }

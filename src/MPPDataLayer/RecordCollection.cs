@@ -64,18 +64,18 @@ namespace MPPDataLayer
             LoadRecords(storage);
         }
 
-        private void LoadRecords(DataStorage parDirectory)
+        private void LoadRecords(DataStorage storage)
         {
-            storageName = parDirectory.rc;
-            IRecord r = RecordFactory.CreateRecord(parDirectory.rc);
+            storageName = storage.Name;
+            IRecord r = RecordFactory.CreateRecord(storage.Name);
             // A null record means the storage name is not one RecordFactory knows; in that case or
             // with a zero r.RecordSize, the collection stays empty.
             if ((r == null) || (r.RecordSize == 0))
             {
                 return;
             }
-            Stream st1 = parDirectory.la("FixedMeta");
-            Stream st2 = parDirectory.la("FixedData");
+            Stream st1 = storage.OpenStream("FixedMeta");
+            Stream st2 = storage.OpenStream("FixedData");
             BinaryReader reader = new BinaryReader(st1, Encoding.ASCII);
             // Header of FixedMeta: four Int32 values, of which only the third, the item count, is
             // used.
@@ -120,7 +120,7 @@ namespace MPPDataLayer
                 {
                     // A fresh record per span; the first instance serves only as a template for
                     // r.RecordSize and r.HasPayload.
-                    r = RecordFactory.CreateRecord(parDirectory.rc);
+                    r = RecordFactory.CreateRecord(storage.Name);
                     st2.Seek((long)span.Offset, SeekOrigin.Begin);
                     r.ReadFrom(st2);
                     r.WriteTo(new MemoryStream((byte[])fixedData[dataIndex]));
@@ -135,7 +135,7 @@ namespace MPPDataLayer
             // the table has variable data.
             if (r.HasPayload)
             {
-                Hashtable varData = ReadVarData(ref parDirectory);
+                Hashtable varData = ReadVarData(storage);
                 foreach (IRecord record in records)
                 {
                     // A record whose id has no entry in varData has no variable fields stored.
@@ -150,11 +150,11 @@ namespace MPPDataLayer
             records.Sort();
         }
 
-        private Hashtable ReadVarData(ref DataStorage parDirectory)
+        private Hashtable ReadVarData(DataStorage storage)
         {
             const string VarMeta = "VarMeta";
-            Stream st1 = parDirectory.la(VarMeta);
-            Stream st2 = parDirectory.la("Var2Data");
+            Stream st1 = storage.OpenStream(VarMeta);
+            Stream st2 = storage.OpenStream("Var2Data");
 
             BinaryReader reader = new BinaryReader(st1, Encoding.ASCII);
             BinaryReader dataReader = new BinaryReader(st2, Encoding.ASCII);
