@@ -18,10 +18,10 @@ namespace MPPDataLayer
         /// Reads one fixed-size record from the current position, in field order; the stream must
         /// already be positioned at the record's offset, as the collection does before calling.
         /// </summary>
-        public void ReadFrom(Stream fixedMetaProperties)
+        public void ReadFrom(Stream fixedData)
         {
             BinaryReader fixedMetaReader;
-            fixedMetaReader = new BinaryReader(fixedMetaProperties);
+            fixedMetaReader = new BinaryReader(fixedData);
             //FIXED DATA
             uniqueId = fixedMetaReader.ReadInt32();
             parentId = fixedMetaReader.ReadInt32();
@@ -46,7 +46,7 @@ namespace MPPDataLayer
             reservedBytes4 = fixedMetaReader.ReadBytes(24);
         }
 
-        public void WriteTo(Stream fixed2MetaProperties)
+        public void ReadFlags(Stream entryData)
         {
         } // func
 
@@ -54,33 +54,23 @@ namespace MPPDataLayer
         {
         }
 
-        public bool CanReadVersion(int fileVersion)
+        public bool CanRead(int spanLength)
         {
             // The collection passes the span length here, so a record is read only when at least
             // the 142 bytes consumed by ReadFrom are available.
-            return fileVersion >= 142;
+            return spanLength >= 142;
         }
 
         #region IComparable Members
 
-        public int HeaderSize
+        public int RecordSize
         {
             get { return 34; }
         }
 
-        public bool HasChildren
+        public bool HasPayload
         {
             get { return false; }
-        }
-
-        int IRecord.RecordSize
-        {
-            get { return HeaderSize; }
-        }
-
-        bool IRecord.HasPayload
-        {
-            get { return HasChildren; }
         }
 
         public int Ordinal

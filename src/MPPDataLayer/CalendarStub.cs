@@ -16,12 +16,12 @@ namespace MPPDataLayer
         {
         } // ctor
 
-        public void ReadFrom(Stream fixedMetaProperties)
+        public void ReadFrom(Stream fixedData)
         {
 
         } // func ReadFrom
 
-        public void WriteTo(Stream fixed2MetaProperties)
+        public void ReadFlags(Stream entryData)
         {
         } // func
 
@@ -29,7 +29,7 @@ namespace MPPDataLayer
         {
         }
 
-        public bool CanReadVersion(int fileVersion)
+        public bool CanRead(int spanLength)
         {
             // Always false, so the collection never creates or stores a calendar record from a
             // span.
@@ -38,34 +38,19 @@ namespace MPPDataLayer
 
         #region IComparable Members
 
-        public int Id
+        public int RecordSize
         {
             get { return 0; }
         }
 
-        public bool IsEnd
+        public bool HasPayload
         {
             get { return true; }
         }
 
-        public int Index
+        public int UniqueId
         {
             get { return -1; }
-        }
-
-        int IRecord.RecordSize
-        {
-            get { return Id; }
-        }
-
-        bool IRecord.HasPayload
-        {
-            get { return IsEnd; }
-        }
-
-        int IRecord.UniqueId
-        {
-            get { return Index; }
         }
 
         public int CompareTo(object obj)

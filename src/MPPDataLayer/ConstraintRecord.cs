@@ -17,10 +17,10 @@ namespace MPPDataLayer
         /// <summary>
         /// Reads 20 bytes: three Int32 ids, two Int16 kinds and one Int32 value.
         /// </summary>
-        public void ReadFrom(Stream fixedMetaProperties)
+        public void ReadFrom(Stream fixedData)
         {
             BinaryReader fixedMetaReader;
-            fixedMetaReader = new BinaryReader(fixedMetaProperties);
+            fixedMetaReader = new BinaryReader(fixedData);
             //FIXED DATA
             ownerId = fixedMetaReader.ReadInt32();
             constraintId = fixedMetaReader.ReadInt32();
@@ -30,7 +30,7 @@ namespace MPPDataLayer
             extraValue = fixedMetaReader.ReadInt32();
         }
 
-        public void WriteTo(Stream fixed2MetaProperties)
+        public void ReadFlags(Stream entryData)
         {
         } // func
 
@@ -41,9 +41,9 @@ namespace MPPDataLayer
         /// <summary>
         /// True when the span holds the 20 bytes that ReadFrom reads.
         /// </summary>
-        public bool CanReadVersion(int fileVersion)
+        public bool CanRead(int spanLength)
         {
-            return fileVersion >= 20;
+            return spanLength >= 20;
         }
 
         #region IComparable Members

@@ -7,13 +7,13 @@ namespace MPPDataLayer
     /// </summary>
     public interface IRecord
     {
-        void ReadFrom(Stream fixedMetaProperties);
+        void ReadFrom(Stream fixedData);
 
-        void WriteTo(Stream fixed2MetaProperties);
+        void ReadFlags(Stream entryData);
 
         void SetFieldData(int fieldType, byte[] fieldValue);
 
-        bool CanReadVersion(int fileVersion);
+        bool CanRead(int spanLength);
 
         /// <summary>
         /// Bytes of one FixedMeta entry; 0 when the table is not read.

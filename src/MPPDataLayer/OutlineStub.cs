@@ -16,11 +16,11 @@ namespace MPPDataLayer
 
         } // ctor
 
-        public void ReadFrom(Stream fixedMetaProperties)
+        public void ReadFrom(Stream fixedData)
         {
         }
 
-        public void WriteTo(Stream fixed2MetaProperties)
+        public void ReadFlags(Stream entryData)
         {
         }
 
@@ -28,7 +28,7 @@ namespace MPPDataLayer
         {
         }
 
-        public bool CanReadVersion(int fileVersion)
+        public bool CanRead(int spanLength)
         {
             // Always false, so no outline code records are ever added to a collection.
             return false;
@@ -36,34 +36,19 @@ namespace MPPDataLayer
 
         #region IComparable Members
 
-        public int Id
+        public int RecordSize
         {
             get { return 0; }
         }
 
-        public bool IsEnd
+        public bool HasPayload
         {
             get { return true; }
         }
 
-        public int Index
+        public int UniqueId
         {
             get { return -1; }
-        }
-
-        int IRecord.RecordSize
-        {
-            get { return Id; }
-        }
-
-        bool IRecord.HasPayload
-        {
-            get { return IsEnd; }
-        }
-
-        int IRecord.UniqueId
-        {
-            get { return Index; }
         }
 
         /// <summary>

@@ -114,16 +114,15 @@ namespace MPPDataLayer
             int dataIndex = 0;
             foreach (RecordSpan span in fixedOffsets)
             {
-                // The span length, not a file version, decides whether the record has enough bytes
-                // to be read.
-                if (r.CanReadVersion(span.Length))
+                // The span length decides whether the record has enough bytes to be read.
+                if (r.CanRead(span.Length))
                 {
                     // A fresh record per span; the first instance serves only as a template for
                     // r.RecordSize and r.HasPayload.
                     r = RecordFactory.CreateRecord(storage.Name);
                     st2.Seek((long)span.Offset, SeekOrigin.Begin);
                     r.ReadFrom(st2);
-                    r.WriteTo(new MemoryStream((byte[])fixedData[dataIndex]));
+                    r.ReadFlags(new MemoryStream((byte[])fixedData[dataIndex]));
                     records.Add(r);
                 }
                 dataIndex++;

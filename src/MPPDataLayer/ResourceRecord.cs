@@ -14,11 +14,10 @@ namespace MPPDataLayer
         /// Fixed layout is read strictly in sequence; every reserved read keeps following fields at
         /// their offsets.
         /// </summary>
-        public void ReadFrom(Stream fixedMetaProperties)
+        public void ReadFrom(Stream fixedData)
         {
-            Stream fixedMeta = fixedMetaProperties;
             BinaryReader reader;
-            reader = new BinaryReader(fixedMeta);
+            reader = new BinaryReader(fixedData);
             //FIXED DATA
             resourceId = reader.ReadInt32();
             sortKey = reader.ReadInt32();
@@ -51,7 +50,7 @@ namespace MPPDataLayer
             gamma = reader.ReadDouble();
         }
 
-        public void WriteTo(Stream fixed2MetaProperties)
+        public void ReadFlags(Stream entryData)
         {
         }
 
@@ -78,11 +77,11 @@ namespace MPPDataLayer
             }
         } // func SetFieldData
 
-        public bool CanReadVersion(int fileVersion)
+        public bool CanRead(int spanLength)
         {
             // Layout total: 4+4+2+2+2+6+8+8 = 36 bytes, then 10 doubles (80), 16 reserved and 8
             // doubles (64), giving 196.
-            return fileVersion >= 196;
+            return spanLength >= 196;
 
         } // func
 
@@ -93,7 +92,7 @@ namespace MPPDataLayer
             get { return 37; }
         }
 
-        public bool IsVisible
+        public bool HasPayload
         {
             get { return true; }
         }
@@ -101,11 +100,6 @@ namespace MPPDataLayer
         public int ResourceId
         {
             get { return resourceId; }
-        }
-
-        bool IRecord.HasPayload
-        {
-            get { return IsVisible; }
         }
 
         int IRecord.UniqueId

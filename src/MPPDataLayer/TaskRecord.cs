@@ -134,7 +134,7 @@ public class TaskRecord : IRecord, IComparable
 			l_ACTUALOVERTIMEWORK = reader.ReadDouble();
 			}
 
-		public void WriteTo(Stream istrm)
+		public void ReadFlags(Stream istrm)
 		{
 			// ReadByte returns -1 at end of stream, and -1 has bit 0x20 set, so an exhausted
 			// stream also marks the record as null.
@@ -145,11 +145,11 @@ public class TaskRecord : IRecord, IComparable
 		}
 
 		// Determine value of a String field from a VarData block.
-		public void SetFieldData(int varMeta2, byte[] data)
+		public void SetFieldData(int fieldType, byte[] data)
 		{
 			// Only kinds 11 and 144 are stored; any other value is ignored and leaves the current
 			// text unchanged.
-			switch (varMeta2)
+			switch (fieldType)
 			{
 				case 11:
 					// The name is decoded as Unicode while notes use ASCII, so the two must not
@@ -162,19 +162,19 @@ public class TaskRecord : IRecord, IComparable
             }
 		}
 
-		public bool CanReadVersion(int varMeta2)
+		public bool CanRead(int spanLength)
 		{
-			// Values of 256 and above count as extended, so 255 is not and 256 is.
-			return varMeta2 >= 256;
+			// Spans of 256 bytes and above are read, so 255 is not and 256 is.
+			return spanLength >= 256;
 		}
 
-		public int Kind
+		public int RecordSize
 		{
-			// Fixed record kind reported for every task record.
+			// The same FixedMeta entry size for every task record.
 			get { return 47; }
 		}
 
-		public bool IsActive
+		public bool HasPayload
 		{
 			get { return true; }
 		}
@@ -183,16 +183,6 @@ public class TaskRecord : IRecord, IComparable
 		public int Id
 		{
 			get { return l_ID; }
-		}
-
-		int IRecord.RecordSize
-		{
-			get { return Kind; }
-		}
-
-		bool IRecord.HasPayload
-		{
-			get { return IsActive; }
 		}
 
 		int IRecord.UniqueId
