@@ -198,58 +198,56 @@ public class TaskRecord : IRecord, IComparable
 			// Passing null or another type throws ArgumentException instead of sorting first.
 			if (obj is TaskRecord)
 			{
-				TaskRecord temp = (TaskRecord)obj;
-				return this.SequenceNumber.CompareTo(temp.SequenceNumber);
+				return this.UniqueID.CompareTo(((TaskRecord)obj).UniqueID);
 			}
             else
 			throw new ArgumentException("object is not a TBkndTask");
 		}
 
 		// Implement properties.
-		public string Label
+		public string Name
 		{
 			get { return l_Name; }
 			set { l_Name = value; }
 		}
 
-		public string Note
+		public string Notes
 		{
 			get { return l_Notes; }
 			set { l_Notes = value; }
 		}
 
-		public int SequenceNumber
+		public int UniqueID
 		{
 			get { return l_UniqueID; }
 		}
 
-		public DateTime OpenTime
+		public DateTime Start
 		{
 			get { return l_Start; }
 		}
 
-		public DateTime CloseTime
+		public DateTime EarlyStart
 		{
-			// Returns the early start date, not the finish date.
 			get { return l_EarlyStart; }
 		}
 
-		public DateTime ExpireTime
+		public DateTime EarlyFinish
 		{
 			get { return l_EarlyFinish; }
 		}
 
-		public short Code
+		public short OutlineLevel
 		{
 			get { return l_OutlineLevel; }
 		}
 
-		public int Quantity
+		public int HyperlinkResourceId
 		{
 			get { return l_HyperlinkResourceId; }
 		}
 
-		public short Level
+		public short PercentWorkComplete
 		{
 			get { return l_PercentWorkComplete; }
 		}
@@ -279,14 +277,13 @@ public class TaskRecord : IRecord, IComparable
 			get { return l_Flag; }
 		}
 
-		public DateTime ReceivedTime
+		public DateTime BaselineStart
 		{
 			get { return l_BaselineStart; }
 		}
 
-		public DateTime SendTime
+		public DateTime ActualFinish
 		{
-			// Returns the actual finish date; the actual start date is read but not exposed here.
 			get { return l_ActualFinish; }
 		}
 
@@ -295,108 +292,108 @@ public class TaskRecord : IRecord, IComparable
 			get { return l_StampTime; }
 		}
 
-		public DateTime BidTime
+		public DateTime LateFinish
 		{
 			get { return l_LateFinish; }
 		}
 
-		public DateTime AskTime
+		public DateTime LateStart
 		{
 			get { return l_LateStart; }
 		}
 
-		public short Status
+		public short ConstraintType
 		{
 			get { return l_ConstraintType; }
 		}
 
-		public short Rank
+		public short Stop
 		{
 			get { return l_Stop; }
 		}
 
-		public short Tier
+		public short Resume
 		{
 			get { return l_Resume; }
 		}
 
-		public short Stage
+		public short ResumeValid
 		{
 			get { return l_ResumeValid; }
 		}
 
-		public DateTime TradeTime
+		public DateTime Deadline
 		{
 			get { return l_Deadline; }
 		}
 
-		public DateTime QuoteTime
+		public DateTime Hyperlink
 		{
 			get { return l_Hyperlink; }
 		}
 
-		public DateTime SettleTime
+		public DateTime HyperlinkAddress2
 		{
 			get { return l_HyperlinkAddress2; }
 		}
 
-		public int Index
+		public int RelationLists
 		{
 			get { return l_RelationLists; }
 		}
 
-		public double Price
+		public double ActualCost
 		{
 			get { return l_ActualCost; }
 		}
 
-		public double Open
+		public double ActualOverTimeCost
 		{
 			get { return l_ActualOverTimeCost; }
 		}
 
-		public double High
+		public double ActualWork
 		{
 			get { return l_ActualWork; }
 		}
 
-		public double Low
+		public double ACWP
 		{
 			get { return l_ACWP; }
 		}
 
-		public double Close
+		public double RegularWork
 		{
 			get { return l_RegularWork; }
 		}
 
-		public double Volume
+		public double RemainingCost
 		{
 			get { return l_RemainingCost; }
 		}
 
-		public double Turnover
+		public double RemainingOvertimeCost
 		{
 			get { return l_RemainingOvertimeCost; }
 		}
 
-		public double Spread
+		public double RemainingOvertimeWork
 		{
 			get { return l_RemainingOvertimeWork; }
 		}
 
-		public double YieldValue
+		public double RemainingWork
 		{
 			get { return l_RemainingWork; }
 		}
 
-		public double Rate
+		public double EstimatedWork
 		{
 			get { return l_EstimatedWork; }
 		}
 
 		// Determine if a VarData Block was assigned null (bit flag)
-		public bool IsValid
+		public bool IsNull
 		{
 			get { return l_IsNull; }
 		}

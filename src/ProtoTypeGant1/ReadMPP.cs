@@ -281,7 +281,7 @@ namespace ProtoTypeGant1
 			// cast; that is swallowed so the walk still reaches their children.
 			try
 			{
-				if (((MPPDataLayer.TaskRecord)root.Inner).Code == UID)
+				if (((MPPDataLayer.TaskRecord)root.Inner).OutlineLevel == UID)
 				{
 					n = root;
 				}
@@ -289,8 +289,8 @@ namespace ProtoTypeGant1
 			catch
 			{}
 
-			// The search does not stop at a match, so if several nodes share a code the last one
-			// visited wins.
+			// The search does not stop at a match, so if several nodes share an outline level the last
+			// one visited wins.
 			foreach (TreeNode chld in root.Children)
 				GetTreeNodeByTaskUID(ref n, chld, UID);
 		}
@@ -307,7 +307,7 @@ namespace ProtoTypeGant1
 			TreeNode n = null;
 			try
 			{
-				if (((MPPDataLayer.TaskRecord)root.Inner).SequenceNumber == ID)
+				if (((MPPDataLayer.TaskRecord)root.Inner).UniqueID == ID)
 				{
 					return root;
 				}
@@ -332,9 +332,9 @@ namespace ProtoTypeGant1
 		public void AddTask(MPPDataLayer.TaskRecord task)
 		{
 			TreeNode parentNode = null;
-			// A task's parent is looked up as the node whose code is one lower, so tasks must
-			// arrive in code order.
-			GetTreeNodeByTaskUID(ref parentNode, _treeModel.PlaceholderRoot, task.Code - 1);
+			// A task's parent is looked up as the node whose outline level is one lower, so tasks
+			// must arrive in outline order.
+			GetTreeNodeByTaskUID(ref parentNode, _treeModel.PlaceholderRoot, task.OutlineLevel - 1);
 
 			//In this case we have no parent in the tree, so this node will belong to the 'placeholder' root
 			if (parentNode == null)
@@ -446,9 +446,9 @@ namespace ProtoTypeGant1
 				}
 
 				sbIcons = new StringBuilder();
-				// A rank of 100 shows the tick icon and skips the constraint check, so such a task
+				// A Stop value of 100 shows the tick icon and skips the constraint check, so such a task
 				// never gets icon 3.
-				if(task.Rank == 100)
+				if(task.Stop == 100)
 					sbIcons.Append('2');
 				else
 				{
@@ -463,7 +463,7 @@ namespace ProtoTypeGant1
 				}
 				// The notes icon is appended last, after a comma when another icon is already
 				// there, giving strings like "2,1" or "3,1".
-				if(task.Note != "")
+				if(task.Notes != "")
 				{
 					if(sbIcons.Length > 0)
 						sbIcons.Append(',');

@@ -244,7 +244,7 @@ namespace ProtoTypeGant1
 			TaskRow row = (TaskRow)((ArrayList)gdvTasks.DataSource)[e.rowIndex];
 			NotesForm formDetails = new NotesForm();
 			formDetails.Text = string.Format("{0} - Notes", row.TaskName);
-			formDetails.NotesRtf = row.Task.Note;
+			formDetails.NotesRtf = row.Task.Notes;
 			formDetails.ShowDialog(this.ParentForm);
 			formDetails.Dispose();
 		}
@@ -267,8 +267,8 @@ namespace ProtoTypeGant1
 		private string _ResourceDetails = "";
 
 		/// <summary>
-		/// A valid record is shown as a milestone ahead of the child check, so a valid record with
-		/// children still counts as a milestone.
+		/// A record whose null flag is set is shown as a milestone ahead of the child check, so such
+		/// a record with children still counts as a milestone.
 		/// </summary>
 		public TaskRow(MPPDataLayer.TaskRecord task, string icons, string resourced, bool hasChildren, bool expanded)
 		{
@@ -276,17 +276,17 @@ namespace ProtoTypeGant1
 			_Icons = icons;
 			_ResourceDetails = resourced;
 
-			if (task.IsValid)
+			if (task.IsNull)
 				_State = TaskKind.Milestone;
 			else if (hasChildren)
 				_State = TaskKind.Summary;
 			else
 				_State = TaskKind.Task;
 
-			// Details packs code, expanded flag, summary flag and label into one comma-separated
-			// string for the name column; a label containing commas comes after the other three
-			// fields.
-			_Details = string.Format("{0},{1},{2},{3}", task.Code, expanded.ToString(), _State == TaskKind.Summary, task.Label);
+			// Details packs outline level, expanded flag, summary flag and name into one
+			// comma-separated string for the name column; a name containing commas comes after the
+			// other three fields.
+			_Details = string.Format("{0},{1},{2},{3}", task.OutlineLevel, expanded.ToString(), _State == TaskKind.Summary, task.Name);
 		}
 
 		
@@ -300,7 +300,7 @@ namespace ProtoTypeGant1
 		
 		public int ID
 		{
-			get {return mppTask.SequenceNumber;}		
+			get {return mppTask.UniqueID;}		
 		}
 
 		public string Icons
@@ -323,17 +323,17 @@ namespace ProtoTypeGant1
 
 		public override string TaskName
 		{
-			get {return mppTask.Label;}
+			get {return mppTask.Name;}
 		}
 
 		public override DateTime StartDate
 		{
-			get {return mppTask.ReceivedTime;}
+			get {return mppTask.BaselineStart;}
 		}
 
 		public override DateTime FinishDate
 		{
-			get {return mppTask.OpenTime;}
+			get {return mppTask.Start;}
 		}
 
 		public override TaskKind State
@@ -343,7 +343,7 @@ namespace ProtoTypeGant1
 
 		public override int OutlineLevel
 		{
-			get {return mppTask.Rank;}
+			get {return mppTask.Stop;}
 		}
 
 		public override string ResourceName

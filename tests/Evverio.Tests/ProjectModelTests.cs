@@ -32,7 +32,7 @@ namespace Evverio.Tests
 			Assert.Equal(new[] { "", "3,1", "2", "" }, Array.ConvertAll(rows, r => r.Icons));
 			Assert.Equal("Alice,Bob", rows[1].ResourceName);
 			Assert.Equal("1,True,True,Build", rows[0].Details);
-			Assert.Equal(@"{\rtf1\ansi Pour on a dry day.}", rows[1].Task.Note);
+			Assert.Equal(@"{\rtf1\ansi Pour on a dry day.}", rows[1].Task.Notes);
 			Assert.Equal(new DateTime(2026, 3, 2, 8, 0, 0), rows[1].StartDate);
 			Assert.Equal(new DateTime(2026, 3, 6, 8, 0, 0), rows[1].FinishDate);
 			Assert.Equal(50, rows[1].OutlineLevel);
@@ -76,7 +76,7 @@ namespace Evverio.Tests
 
 			TreeModel.TreeNodeCollection top = model.Tree.PlaceholderRoot.Children;
 			Assert.Equal(2, top.Count);
-			Assert.Equal("A", ((TaskRecord)top[0].Inner).Label);
+			Assert.Equal("A", ((TaskRecord)top[0].Inner).Name);
 			Assert.Equal(new[] { "A.1", "A.2" }, Labels(top[0].Children));
 			Assert.Equal(new[] { "A.1.1" }, Labels(top[0].Children[0].Children));
 			Assert.Equal(new[] { "B.1" }, Labels(top[1].Children));
@@ -90,7 +90,7 @@ namespace Evverio.Tests
 		{
 			ArrayList labels = new ArrayList();
 			foreach (TreeModel.TreeNode node in nodes)
-				labels.Add(((TaskRecord)node.Inner).Label);
+				labels.Add(((TaskRecord)node.Inner).Name);
 			return (string[])labels.ToArray(typeof(string));
 		}
 
