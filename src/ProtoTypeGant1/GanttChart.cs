@@ -195,11 +195,11 @@ namespace ProtoTypeGant1
 					// assignments.
 					foreach (AssignmentBase assignment in dataSource.AssignmentViews)
 					{
-						if (assignment.TaskId != item.Row.TaskUid)
+						if (assignment.PredecessorId != item.Row.TaskId)
 						{
 							continue;
 						}
-						RenderItem successor = dataSource.RenderItems.FindByKey(assignment.ResourceId);
+						RenderItem successor = dataSource.RenderItems.FindByKey(assignment.SuccessorId);
 						if (successor == null)
 						{
 							continue;
@@ -653,7 +653,7 @@ namespace ProtoTypeGant1
 			{
 				if (item.Row.State == TaskKind.Milestone)
 				{
-					dn(graphics, item.Bounds, Color.Black);
+					DrawDiamond(graphics, item.Bounds, Color.Black);
 				}
 				else if (item.Row.State == TaskKind.Summary)
 				{
@@ -689,9 +689,9 @@ namespace ProtoTypeGant1
 						graphics.FillRectangle(barBrush, item.Bounds);
 					}
 					graphics.DrawRectangle(borderPen, item.Bounds);
-					// OutlineLevel is used as a percentage, so 50 fills half the width. The progress strip
-					// is the middle third of the bar's height.
-					float progressWidth = item.Bounds.Width / 100f * item.Row.OutlineLevel;
+					// PercentComplete of 50 fills half the width. The progress strip is the middle third
+					// of the bar's height.
+					float progressWidth = item.Bounds.Width / 100f * item.Row.PercentComplete;
 					float progressHeight = item.Bounds.Height / 3f;
 					Rectangle progress = item.Bounds;
 					progress.Height = (int)progressHeight;
@@ -731,17 +731,17 @@ namespace ProtoTypeGant1
 			{
 				AssignmentBase assignment = assignments[index];
 				int gap = 5;
-				RenderItem predecessor = rows.FindByKey(assignment.TaskId);
+				RenderItem predecessor = rows.FindByKey(assignment.PredecessorId);
 				if (predecessor == null)
 				{
 					continue;
 				}
-				RenderItem successor = rows.FindByKey(assignment.ResourceId);
+				RenderItem successor = rows.FindByKey(assignment.SuccessorId);
 				if (successor == null)
 				{
 					continue;
 				}
-				switch (assignment.Task)
+				switch (assignment.LinkType)
 				{
 					case LinkType.FinishToFinish:
 						DrawFinishToFinishLink(graphics, pen, predecessor, successor, gap);
@@ -892,7 +892,7 @@ namespace ProtoTypeGant1
 		/// <summary>
 		/// Draws a milestone as a diamond filling the bounds.
 		/// </summary>
-		private void dn(Graphics graphics, Rectangle bounds, Color color)
+		private void DrawDiamond(Graphics graphics, Rectangle bounds, Color color)
 		{
 			Point[] points = new Point[4];
 			points[0] = new Point(bounds.Left + bounds.Width / 2, bounds.Top);

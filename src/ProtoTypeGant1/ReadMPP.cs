@@ -54,7 +54,7 @@ namespace ProtoTypeGant1
 		{
 			foreach (RenderItem rri in this)
 			{
-				if(rri.Row.TaskUid == ID)
+				if(rri.Row.TaskId == ID)
 					return rri;
 			}
 			return null;
@@ -154,17 +154,17 @@ namespace ProtoTypeGant1
 			_record = record;
 		}
 
-		public override int TaskId
+		public override int PredecessorId
 		{
 			get { return _record.ConstraintId; }
 		}
 
-		public override int ResourceId
+		public override int SuccessorId
 		{
 			get { return _record.SecondaryId; }
 		}
 
-		public override LinkType Task
+		public override LinkType LinkType
 		{
 			get { return (LinkType)_record.Kind; }
 		}

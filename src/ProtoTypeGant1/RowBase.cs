@@ -33,9 +33,9 @@ namespace ProtoTypeGant1
 	{
 		public abstract DateTime StartDate { get; }
 		public abstract DateTime FinishDate { get; }
-		public abstract int TaskUid { get; }
+		public abstract int TaskId { get; }
 		public abstract TaskKind State { get; }
-		public abstract int OutlineLevel { get; }
+		public abstract int PercentComplete { get; }
 		public abstract string TaskName { get; }
 		public abstract string ResourceName { get; }
 	}
@@ -45,8 +45,8 @@ namespace ProtoTypeGant1
 	/// </summary>
 	public abstract class AssignmentBase
 	{
-		public abstract int TaskId { get; }
-		public abstract int ResourceId { get; }
-		public abstract LinkType Task { get; }
+		public abstract int PredecessorId { get; }
+		public abstract int SuccessorId { get; }
+		public abstract LinkType LinkType { get; }
 	}
 }

@@ -316,7 +316,7 @@ namespace ProtoTypeGant1
 			}
 		}
 		
-		public override int TaskUid
+		public override int TaskId
 		{
 			get {return mppTask.Id;}
 		}
@@ -341,7 +341,7 @@ namespace ProtoTypeGant1
 			get {return _State;}
 		}
 
-		public override int OutlineLevel
+		public override int PercentComplete
 		{
 			get {return mppTask.Stop;}
 		}

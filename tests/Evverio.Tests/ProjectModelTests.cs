@@ -35,13 +35,13 @@ namespace Evverio.Tests
 			Assert.Equal(@"{\rtf1\ansi Pour on a dry day.}", rows[1].Task.Notes);
 			Assert.Equal(new DateTime(2026, 3, 2, 8, 0, 0), rows[1].StartDate);
 			Assert.Equal(new DateTime(2026, 3, 6, 8, 0, 0), rows[1].FinishDate);
-			Assert.Equal(50, rows[1].OutlineLevel);
+			Assert.Equal(50, rows[1].PercentComplete);
 
 			Assert.Equal(2, model.AssignmentViews.Length);
-			Assert.Equal(11, model.AssignmentViews[0].TaskId);
-			Assert.Equal(12, model.AssignmentViews[0].ResourceId);
-			Assert.Equal(LinkType.FinishToStart, model.AssignmentViews[0].Task);
-			Assert.Equal(LinkType.FinishToFinish, model.AssignmentViews[1].Task);
+			Assert.Equal(11, model.AssignmentViews[0].PredecessorId);
+			Assert.Equal(12, model.AssignmentViews[0].SuccessorId);
+			Assert.Equal(LinkType.FinishToStart, model.AssignmentViews[0].LinkType);
+			Assert.Equal(LinkType.FinishToFinish, model.AssignmentViews[1].LinkType);
 		}
 
 		[Fact]
