@@ -24,8 +24,8 @@ namespace MPPDataLayer
             fixedMetaReader = new BinaryReader(fixedData);
             //FIXED DATA
             uniqueId = fixedMetaReader.ReadInt32();
-            parentId = fixedMetaReader.ReadInt32();
-            sequenceNumber = fixedMetaReader.ReadInt32();
+            taskId = fixedMetaReader.ReadInt32();
+            resourceId = fixedMetaReader.ReadInt32();
             // Each date is read as two Int16 values, date part then time part, and converted by
             // MppDateHelper.
             startDate = MppDateHelper.ToDateTime(fixedMetaReader.ReadInt16(), fixedMetaReader.ReadInt16());/* start date+time */
@@ -91,14 +91,14 @@ namespace MPPDataLayer
             get { return uniqueId; }
         }
 
-        public int ParentId
+        public int TaskId
         {
-            get { return parentId; }
+            get { return taskId; }
         }
 
-        public int SequenceNumber
+        public int ResourceId
         {
-            get { return sequenceNumber; }
+            get { return resourceId; }
         }
 
         public DateTime StartDate
@@ -144,8 +144,8 @@ namespace MPPDataLayer
         #endregion
 
         private int uniqueId;
-        private int parentId;
-        private int sequenceNumber;
+        private int taskId;
+        private int resourceId;
         private DateTime startDate;
         private DateTime endDate;
         private byte[] reservedBytes1;

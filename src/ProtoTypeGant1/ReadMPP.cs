@@ -433,9 +433,9 @@ namespace ProtoTypeGant1
 					firstItem = false;
 					foreach (MPPDataLayer.AssignmentRecord a in _mppResourceAss)
 					{
-						if (a.ParentId != task.Id)
+						if (a.TaskId != task.Id)
 							continue;
-						res = (MPPDataLayer.ResourceRecord)this._mppResources[a.SequenceNumber];
+						res = (MPPDataLayer.ResourceRecord)this._mppResources[a.ResourceId];
 						if (res == null)
 							continue;
 						if(firstItem)
