@@ -270,18 +270,18 @@ namespace ProtoTypeGant1
 
 		
 		/// <summary>
-		/// GetTreeNodeByTaskUID
+		/// GetTreeNodeByOutlineLevel
 		/// </summary>
 		/// <param name="n"></param>
 		/// <param name="root"></param>
-		/// <param name="UID"></param>
-		private void GetTreeNodeByTaskUID(ref TreeNode n, TreeNode root, int UID)
+		/// <param name="level"></param>
+		private void GetTreeNodeByOutlineLevel(ref TreeNode n, TreeNode root, int level)
 		{
 			// Nodes whose Inner is not a task record, such as the placeholder root, throw on the
 			// cast; that is swallowed so the walk still reaches their children.
 			try
 			{
-				if (((MPPDataLayer.TaskRecord)root.Inner).OutlineLevel == UID)
+				if (((MPPDataLayer.TaskRecord)root.Inner).OutlineLevel == level)
 				{
 					n = root;
 				}
@@ -289,10 +289,10 @@ namespace ProtoTypeGant1
 			catch
 			{}
 
-			// The search does not stop at a match, so if several nodes share an outline level the last
-			// one visited wins.
+			// The search does not stop at a match, so if several nodes share an outline level the
+			// last one visited wins.
 			foreach (TreeNode chld in root.Children)
-				GetTreeNodeByTaskUID(ref n, chld, UID);
+				GetTreeNodeByOutlineLevel(ref n, chld, level);
 		}
 
 
@@ -334,7 +334,7 @@ namespace ProtoTypeGant1
 			TreeNode parentNode = null;
 			// A task's parent is looked up as the node whose outline level is one lower, so tasks
 			// must arrive in outline order.
-			GetTreeNodeByTaskUID(ref parentNode, _treeModel.PlaceholderRoot, task.OutlineLevel - 1);
+			GetTreeNodeByOutlineLevel(ref parentNode, _treeModel.PlaceholderRoot, task.OutlineLevel - 1);
 
 			//In this case we have no parent in the tree, so this node will belong to the 'placeholder' root
 			if (parentNode == null)
