@@ -180,7 +180,7 @@ namespace ProtoTypeGant1
 		private TreeModel.TreeModelProvider _treeModel;
 		private MPPDataLayer.RecordCollection _mppTasks;
 		private MPPDataLayer.RecordCollection _mppResources;
-		private MPPDataLayer.RecordCollection _mppResourceAss;
+		private MPPDataLayer.RecordCollection _mppAssignments;
 		private MPPDataLayer.RecordCollection _mppConstraints;
 
 		private RenderItemCollection renderInfo = new RenderItemCollection();
@@ -198,10 +198,10 @@ namespace ProtoTypeGant1
 			// Clears old state without raising Changed, since the load raises it once at the end.
 			this.Reset(false);
 
-			Storage.DataStorage dsa = new Storage.DataStorage(fileName);
+			Storage.DataStorage file = new Storage.DataStorage(fileName);
 			try
 			{
-				Storage.DataStorage root = dsa.GetDataReader("   19"); //get first data reader for the tree structure
+				Storage.DataStorage root = file.GetDataReader("   19"); //get first data reader for the tree structure
 				Storage.DataStorage dir = null;
 
 				dir = root.GetDataReader("TBkndTask");
@@ -217,7 +217,7 @@ namespace ProtoTypeGant1
 				dir.Dispose();
 
 				dir = root.GetDataReader("TBkndAssn");
-				this._mppResourceAss = new MPPDataLayer.RecordCollection(dir);
+				this._mppAssignments = new MPPDataLayer.RecordCollection(dir);
 				dir.Dispose();
 
 				dir = root.GetDataReader("TBkndCons");
@@ -228,7 +228,7 @@ namespace ProtoTypeGant1
 			}
 			finally
 			{
-				dsa.Dispose();
+				file.Dispose();
 			}
 
 			foreach (MPPDataLayer.TaskRecord t in _mppTasks)//foreach Task 
@@ -261,7 +261,7 @@ namespace ProtoTypeGant1
 			_gridlength = 0;
 			_mppTasks = null;
 			_mppResources = null;
-			_mppResourceAss = null;
+			_mppAssignments = null;
 			_mppConstraints = null;
 			if(fireEvent)
 				RaiseChanged();
@@ -421,17 +421,17 @@ namespace ProtoTypeGant1
 			MPPDataLayer.ResourceRecord res;
 			bool firstItem;
 			StringBuilder sbIcons;
-			TaskRow trmd;
+			TaskRow row;
 			foreach(TreeNode nChild in root.Children)
 			{
 				if(nChild.Inner == null)//beginning of tree
 					continue;
 				task = (MPPDataLayer.TaskRecord)nChild.Inner;	
 				sbResources = new StringBuilder();
-				if(this._mppResourceAss != null)
+				if(this._mppAssignments != null)
 				{
 					firstItem = false;
-					foreach (MPPDataLayer.AssignmentRecord a in _mppResourceAss)
+					foreach (MPPDataLayer.AssignmentRecord a in _mppAssignments)
 					{
 						if (a.TaskId != task.Id)
 							continue;
@@ -469,10 +469,10 @@ namespace ProtoTypeGant1
 						sbIcons.Append(',');
 					sbIcons.Append('1');
 				}
-				trmd = new TaskRow(task, sbIcons.ToString(), sbResources.ToString(), nChild.HasChildren, nChild.Expanded);
+				row = new TaskRow(task, sbIcons.ToString(), sbResources.ToString(), nChild.HasChildren, nChild.Expanded);
 
-				renderInfo.Add(new RenderItem(trmd, default(Rectangle)));
-				alTaskModel.Add(trmd);
+				renderInfo.Add(new RenderItem(row, default(Rectangle)));
+				alTaskModel.Add(row);
 				// Children are added straight after their parent, so the list is in tree order and
 				// collapsed branches are left out.
 				if(nChild.HasChildren && nChild.Expanded)
