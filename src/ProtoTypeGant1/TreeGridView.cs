@@ -124,7 +124,7 @@ namespace ProtoTypeGant1
 			// Clearing first keeps repeated BindGrid calls from adding a second style with the
 			// same mapping name.
 			this.gdvTasks.TableStyles.Clear();
-			int i = this.gdvTasks.TableStyles.Add(tableStyle);
+			this.gdvTasks.TableStyles.Add(tableStyle);
 			
 			this.gdvTasks.PreferredRowHeight = 19; 
 		}
@@ -270,11 +270,11 @@ namespace ProtoTypeGant1
 		/// A record whose null flag is set is shown as a milestone ahead of the child check, so such
 		/// a record with children still counts as a milestone.
 		/// </summary>
-		public TaskRow(MPPDataLayer.TaskRecord task, string icons, string resourced, bool hasChildren, bool expanded)
+		public TaskRow(MPPDataLayer.TaskRecord task, string icons, string resources, bool hasChildren, bool expanded)
 		{
 			this.mppTask = task;
 			_Icons = icons;
-			_ResourceDetails = resourced;
+			_ResourceDetails = resources;
 
 			if (task.IsNull)
 				_State = TaskKind.Milestone;
