@@ -530,14 +530,14 @@ namespace Evverio
 		{
 			menuItemViewWeek.Checked = true;
 			menuItemDay.Checked = false;
-			mppView1.ResetChart();
+			mppView1.ZoomOut();
 		}
 
 		private void menuItemDay_Click(object sender, System.EventArgs e)
 		{
 			menuItemDay.Checked = true;
 			menuItemViewWeek.Checked = false;
-			mppView1.RenderChart();
+			mppView1.ZoomIn();
 		}
 
 		private void menuItemClose_Click(object sender, System.EventArgs e)

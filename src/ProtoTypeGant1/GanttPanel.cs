@@ -57,13 +57,13 @@ namespace ProtoTypeGant1
 			ganttChart.Refresh();
 		}
 
-		public void RenderChart()
+		public void ZoomIn()
 		{
 			ganttChart.ZoomIn();
 			ganttChart.Refresh();
 		}
 
-		public void ResetChart()
+		public void ZoomOut()
 		{
 			ganttChart.ZoomOut();
 			ganttChart.Refresh();

@@ -185,11 +185,11 @@ namespace Evverio.Tests
 		[Fact]
 		public void DayViewZoomsToSixHourCellsAndWeekViewZoomsBack()
 		{
-			panel.RenderChart();
+			panel.ZoomIn();
 			// Each 6-hour cell is 20 pixels wide, so a day is 80 and 08:00 is 26 pixels in.
 			Assert.Equal(new Rectangle(7 * 80 + 26, 58, 4 * 80, 10), Bar("Foundations"));
 
-			panel.ResetChart();
+			panel.ZoomOut();
 			Assert.Equal(new Rectangle(146, 58, 80, 10), Bar("Foundations"));
 		}
 
