@@ -20,7 +20,7 @@ namespace Microsoft.Samples.AppUpdater
 		/// <summary>
 		/// True when every file of the update was copied.
 		/// </summary>
-		public bool Changesapplied
+		public bool ChangesApplied
 		{
 			get { return changesApplied; }
 		}

@@ -22,9 +22,9 @@ namespace Evverio
 	{
 		private System.ComponentModel.License license = null;
 
-		private ProjectDocument ofh;
-		private ProjectModel mppdoc = new ProjectModel();
-		private bool TimerOn = false;
+		private ProjectDocument recentFiles;
+		private ProjectModel projectModel = new ProjectModel();
+		private bool splashClosed = false;
 		private DateTime textCreated;
 		private System.Windows.Forms.OpenFileDialog openFileDialog1;
 		private MainMenu mainMenu1;
@@ -54,7 +54,7 @@ namespace Evverio
 		private MenuItem menuItemHelp;
 		private MenuItem menuItem14;
 		private MenuItem menuItem17;
-		private MenuItem menuItem4;
+		private MenuItem menuItemAbout;
 		private MenuItem menuItem6;
 		private MenuItem menuItem7;
 		private MenuItem menuItem3;
@@ -69,11 +69,11 @@ namespace Evverio
 			//
 			this.license = LicenseManager.Validate(typeof(MainForm), this);
 			InitializeComponent();
-			mppView1.SetProject(ref mppdoc);
+			mppView1.SetProject(ref projectModel);
 
-			ofh = new ProjectSession(this.menuItem3, new ProjectDocument.LoadCompletedHandler(HandleMruFile), XmlStringFormat(""));
+			recentFiles = new ProjectSession(this.menuItem3, new ProjectDocument.LoadCompletedHandler(HandleMruFile), XmlStringFormat(""));
 			
-			ofh.InitMru();
+			recentFiles.InitMru();
 			UpdateProjectMru();
 			
 		}
@@ -126,7 +126,7 @@ namespace Evverio
 			this.menuItem14 = new System.Windows.Forms.MenuItem();
 			this.menuItem6 = new System.Windows.Forms.MenuItem();
 			this.menuItem11 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.menuItemAbout = new System.Windows.Forms.MenuItem();
 			this.mppView1 = new GanttPanel();
 			this.applicationUpdater = new Microsoft.Samples.AppUpdater.ApplicationUpdater(this.components);
 			((System.ComponentModel.ISupportInitialize)(this.applicationUpdater)).BeginInit();
@@ -218,7 +218,7 @@ namespace Evverio
 																					   this.menuItem14,
 																					   this.menuItem6,
 																					   this.menuItem11,
-																					   this.menuItem4});
+																					   this.menuItemAbout});
 			this.menuItem12.Text = "&Help";
 			// 
 			// menuItemHelp
@@ -251,11 +251,11 @@ namespace Evverio
 			this.menuItem11.Index = 4;
 			this.menuItem11.Text = "-";
 			// 
-			// menuItem4
+			// menuItemAbout
 			// 
-			this.menuItem4.Index = 5;
-			this.menuItem4.Text = "&About...";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+			this.menuItemAbout.Index = 5;
+			this.menuItemAbout.Text = "&About...";
+			this.menuItemAbout.Click += new System.EventHandler(this.menuItemAbout_Click);
 			// 
 			// mppView1
 			// 
@@ -269,9 +269,9 @@ namespace Evverio
 			// 
 			this.applicationUpdater.Options.AutoCheck = false;
 			this.applicationUpdater.Options.AutoDownload = false;
-			this.applicationUpdater.GetUpdateList += new Microsoft.Samples.AppUpdater.ApplicationUpdater.GetUpdateListEventHandler(this.GetApplicationsItems);
-			this.applicationUpdater.DownloadingUpdate += new Microsoft.Samples.AppUpdater.ApplicationUpdater.DownloadingUpdateEventHandler(this.GetApplicationsItemsComplete);
-			this.applicationUpdater.UpdateCompleted += new Microsoft.Samples.AppUpdater.ApplicationUpdater.UpdateCompletedEventHandler(this.ApplicationsDownloading);
+			this.applicationUpdater.GetUpdateList += new Microsoft.Samples.AppUpdater.ApplicationUpdater.GetUpdateListEventHandler(this.applicationUpdater_GetUpdateList);
+			this.applicationUpdater.DownloadingUpdate += new Microsoft.Samples.AppUpdater.ApplicationUpdater.DownloadingUpdateEventHandler(this.applicationUpdater_DownloadingUpdate);
+			this.applicationUpdater.UpdateCompleted += new Microsoft.Samples.AppUpdater.ApplicationUpdater.UpdateCompletedEventHandler(this.applicationUpdater_UpdateCompleted);
 			// 
 			// MainForm
 			// 
@@ -284,7 +284,7 @@ namespace Evverio
 			this.Name = "Evverio";
 			this.Text = "Evverio";
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.KillTimerOncClose);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.MainForm_Closing);
 			this.Layout += new System.Windows.Forms.LayoutEventHandler(this.Evverio_Layout);
 			((System.ComponentModel.ISupportInitialize)(this.applicationUpdater)).EndInit();
 			this.ResumeLayout(false);
@@ -319,7 +319,7 @@ namespace Evverio
 						//reopen the most recently used file
 						try
 						{
-							fileName = form.ofh.GetMruFile(0);
+							fileName = form.recentFiles.GetMruFile(0);
 						}
 						catch
 						{
@@ -361,8 +361,8 @@ namespace Evverio
 			{
 				mppView1.LoadProject(fileName);
 				this.Text = "Evverio - " + fileName;
-				ofh.UpdateMruList(fileName);
-				ofh.UpdateMenu();
+				recentFiles.UpdateMruList(fileName);
+				recentFiles.UpdateMenu();
 				UpdateProjectMru();
 				menuItem2.Enabled = true;
 			}
@@ -382,8 +382,7 @@ namespace Evverio
 			openFileDialog1.RestoreDirectory = true;
 			if (openFileDialog1.ShowDialog() == DialogResult.OK)
 			{
-				string successString = openFileDialog1.FileName;
-				_LoadProject(successString);
+				_LoadProject(openFileDialog1.FileName);
 			}
 		}
 
@@ -396,7 +395,7 @@ namespace Evverio
 		{
 			try
 			{
-				ofh.PromoteMruIndex(index);
+				recentFiles.PromoteMruIndex(index);
 				mppView1.LoadProject(filename);
 				this.Text = "Evverio - " + filename;
 				menuItem2.Enabled = true;
@@ -404,8 +403,8 @@ namespace Evverio
 			catch
 			{
 				// The failed file was promoted to the top, so that is the entry to drop.
-				ofh.RemoveMruIndex(0);
-				ofh.UpdateMenu();
+				recentFiles.RemoveMruIndex(0);
+				recentFiles.UpdateMenu();
 				UpdateProjectMru();
 				MessageBox.Show(this, "HD Evverio cannot open the file.\n\nCheck that the file is in a recognised format.",
 					"HD Evverio", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -419,9 +418,9 @@ namespace Evverio
 
 		private void Evverio_Layout(object sender, LayoutEventArgs e)
 		{
-			if(!this.TimerOn)
+			if(!this.splashClosed)
 			{
-				this.TimerOn=true;                  // Set indicator to TRUE
+				this.splashClosed=true;                  // Set indicator to TRUE
 				textCreated=DateTime.Now;
 				if (SplashScreen.SplashManager.Splash != null)
 				{
@@ -442,7 +441,7 @@ namespace Evverio
 
 		private void UpdateProjectMru()
 		{
-			if (ofh.MruCount > 0)
+			if (recentFiles.MruCount > 0)
 			{
 				menuItem7.Visible = true;
 				menuItem3.Visible = true;
@@ -454,19 +453,19 @@ namespace Evverio
 			}
 		}
 
-		private bool GetApplicationsItems(System.Object sender, System.EventArgs e)
+		private bool applicationUpdater_GetUpdateList(System.Object sender, System.EventArgs e)
 		{
-			CheckForInternetConnectionForUpdateEnd();
+			HangUpInternetConnection();
 
 			bool updatesAvailable = false;
 			string response = null;
 
-			string auID = Microsoft.Samples.AppUpdater.ApplicationUpdater.GetItemId().ToString();
-			using (UpdateService.UpdateServiceClient UpdsClient = new UpdateService.UpdateServiceClient())
+			string itemId = Microsoft.Samples.AppUpdater.ApplicationUpdater.GetItemId().ToString();
+			using (UpdateService.UpdateServiceClient client = new UpdateService.UpdateServiceClient())
 			{
 				try
 				{
-					updatesAvailable = UpdsClient.CheckForUpdate(auID, out response);
+					updatesAvailable = client.CheckForUpdate(itemId, out response);
 				}
 				catch (WebException)
 				{
@@ -481,20 +480,20 @@ namespace Evverio
 						throw new Exception("");
 					}
 
-					updatesAvailable = UpdsClient.CheckForUpdate(auID, out response);
+					updatesAvailable = client.CheckForUpdate(itemId, out response);
 				}
 			}
 
 			if (updatesAvailable)
 				applicationUpdater.UpdateItemResponse = response;
 			else
-				CheckForInternetConnectionForUpdateEnd();
+				HangUpInternetConnection();
 
 			return updatesAvailable;
 
 		}
 
-		private void GetApplicationsItemsComplete(object sender, EventArgs e)
+		private void applicationUpdater_DownloadingUpdate(object sender, EventArgs e)
 		{
 			string message = "An update was detected. Do you want to download the update now?";
 			if (MessageBox.Show(message, "HD Evverio", MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
@@ -503,14 +502,14 @@ namespace Evverio
 			}
 			else
 			{
-				CheckForInternetConnectionForUpdateEnd();
+				HangUpInternetConnection();
 			}
 		}
 
-		private void ApplicationsDownloading(object sender, Microsoft.Samples.AppUpdater.UpdateCompletedEventArgs e)
+		private void applicationUpdater_UpdateCompleted(object sender, Microsoft.Samples.AppUpdater.UpdateCompletedEventArgs e)
 		{
-			CheckForInternetConnectionForUpdateEnd();
-			if (e.Changesapplied)
+			HangUpInternetConnection();
+			if (e.ChangesApplied)
 			{
 				string message = "An update was completed. Do you want to start using the new update now?";
 				if (MessageBox.Show(message, "HD Evverio", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
@@ -542,7 +541,7 @@ namespace Evverio
 
 		private void menuItemClose_Click(object sender, System.EventArgs e)
 		{
-			mppdoc.Reset();
+			projectModel.Reset();
 			menuItem2.Enabled = false;
 		}
 
@@ -555,13 +554,13 @@ namespace Evverio
 			}
 			catch(Exception exp)
 			{
-				CheckForInternetConnectionForUpdateEnd();
+				HangUpInternetConnection();
 				if (exp.Message != "")
 					MessageBox.Show(this, "An unexpected error has occured while attempting to update this application. Please try again later.", "HD Evverio", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void menuItemAbout_Click(object sender, System.EventArgs e)
 		{
 			SplashScreen.SplashManager.ShowSplashScreen(false);
 		}
@@ -576,16 +575,16 @@ namespace Evverio
 			Help.ShowHelpIndex(this, "evverio.chm");
 		}
 
-		private void KillTimerOncClose(object sender, System.ComponentModel.CancelEventArgs e)
+		private void MainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			CheckForInternetConnectionForUpdateEnd();
+			HangUpInternetConnection();
 			if (menuItem2.Enabled)
 			{
 				menuItemClose_Click(sender, e);
 			}
 		}
 
-		private void CheckForInternetConnectionForUpdateEnd()
+		private void HangUpInternetConnection()
 		{
 			if (InetConnectionHandle != 0)
 			{

@@ -37,7 +37,7 @@ namespace Evverio.Tests
 			updater.DownloadingUpdate += delegate { updater.DownloadUpdateAsync(); };
 			updater.UpdateCompleted += delegate (object sender, UpdateCompletedEventArgs e)
 			{
-				changesApplied = e.Changesapplied;
+				changesApplied = e.ChangesApplied;
 				completed.Set();
 			};
 		}
