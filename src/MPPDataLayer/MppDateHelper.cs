@@ -19,10 +19,10 @@ namespace MPPDataLayer
 			else
 			{
 				result = new DateTime(1983, 12, 31);
-				result = result.AddDays((double)days);
+				result = result.AddDays(days);
 				// Time is in tenths of a minute and is divided down with integer division; for
 				// example 4805 gives 480 minutes, 8:00.
-				result = result.AddMinutes((double)(time / 10));
+				result = result.AddMinutes(time / 10);
 			}
 			return result;
 		}

@@ -120,7 +120,7 @@ namespace MPPDataLayer
                     // A fresh record per span; the first instance serves only as a template for
                     // r.RecordSize and r.HasPayload.
                     r = RecordFactory.CreateRecord(storage.Name);
-                    st2.Seek((long)span.Offset, SeekOrigin.Begin);
+                    st2.Seek(span.Offset, SeekOrigin.Begin);
                     r.ReadFrom(st2);
                     r.ReadFlags(new MemoryStream((byte[])fixedData[dataIndex]));
                     records.Add(r);
@@ -165,7 +165,7 @@ namespace MPPDataLayer
             int hashSize = reader.ReadInt32();
             // Caps the hashtable capacity at the number of 8-byte entries VarMeta can hold, so a
             // corrupt header cannot request a huge table.
-            int maxItems = (int)Math.Min(st1.Length / 8, (long)int.MaxValue);
+            int maxItems = (int)Math.Min(st1.Length / 8, int.MaxValue);
             if ((hashSize < 0) || (hashSize > maxItems))
             {
                 hashSize = maxItems;
@@ -190,7 +190,7 @@ namespace MPPDataLayer
                     // A bad length is clamped to the bytes left after the prefix.
                     if ((length < 0) || (length > available))
                     {
-                        length = (int)Math.Min(available, (long)int.MaxValue);
+                        length = (int)Math.Min(available, int.MaxValue);
                     }
                     byte[] s = dataReader.ReadBytes(length);
                     // Fields are grouped per unique id, in the order they appear in VarMeta.

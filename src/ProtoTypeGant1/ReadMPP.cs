@@ -349,8 +349,7 @@ namespace ProtoTypeGant1
 			// The new node goes under the last child of the found node's parent, not under the
 			// found node itself.
 			TreeNodeCollection allChildren = parentNode.Parent.Children;
-			int num = allChildren.Count;
-			if (num > 0)
+			if (allChildren.Count > 0)
 			{
 				TreeNode c = allChildren[allChildren.Count - 1];
 			
