@@ -29,7 +29,7 @@ namespace Evverio
 		private System.Windows.Forms.OpenFileDialog openFileDialog1;
 		private MainMenu mainMenu1;
 		private MenuItem menuItem1;
-		private MenuItem menuItem2;
+		private MenuItem menuItemClose;
 		private MenuItem menuItemViewWeek;
 		private GanttPanel mppView1;
 
@@ -56,8 +56,8 @@ namespace Evverio
 		private MenuItem menuItem17;
 		private MenuItem menuItemAbout;
 		private MenuItem menuItem6;
-		private MenuItem menuItem7;
-		private MenuItem menuItem3;
+		private MenuItem menuItemRecentFilesSeparator;
+		private MenuItem menuItemRecentFiles;
 		private MenuItem menuItem8;
 		private MenuItem menuItemExit;
 		private System.ComponentModel.IContainer components;
@@ -71,7 +71,7 @@ namespace Evverio
 			InitializeComponent();
 			mppView1.SetProject(ref projectModel);
 
-			recentFiles = new ProjectSession(this.menuItem3, new ProjectDocument.LoadCompletedHandler(HandleMruFile), XmlStringFormat(""));
+			recentFiles = new ProjectSession(this.menuItemRecentFiles, new ProjectDocument.LoadCompletedHandler(HandleMruFile), XmlStringFormat(""));
 			
 			recentFiles.InitMru();
 			UpdateProjectMru();
@@ -112,10 +112,10 @@ namespace Evverio
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
 			this.menuItem1 = new System.Windows.Forms.MenuItem();
 			this.menuItem8 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menuItemClose = new System.Windows.Forms.MenuItem();
 			this.menuItem5 = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem7 = new System.Windows.Forms.MenuItem();
+			this.menuItemRecentFiles = new System.Windows.Forms.MenuItem();
+			this.menuItemRecentFilesSeparator = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
 			this.menuItem10 = new System.Windows.Forms.MenuItem();
 			this.menuItemDay = new System.Windows.Forms.MenuItem();
@@ -144,10 +144,10 @@ namespace Evverio
 			this.menuItem1.Index = 0;
 			this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					  this.menuItem8,
-																					  this.menuItem2,
+																					  this.menuItemClose,
 																					  this.menuItem5,
-																					  this.menuItem3,
-																					  this.menuItem7,
+																					  this.menuItemRecentFiles,
+																					  this.menuItemRecentFilesSeparator,
 																					  this.menuItemExit});
 			this.menuItem1.Text = "&File";
 			// 
@@ -158,27 +158,27 @@ namespace Evverio
 			this.menuItem8.Text = "&Open...";
 			this.menuItem8.Click += new System.EventHandler(this.menuItemOpen_Click);
 			// 
-			// menuItem2
+			// menuItemClose
 			// 
-			this.menuItem2.Enabled = false;
-			this.menuItem2.Index = 1;
-			this.menuItem2.Text = "&Close";
-			this.menuItem2.Click += new System.EventHandler(this.menuItemClose_Click);
+			this.menuItemClose.Enabled = false;
+			this.menuItemClose.Index = 1;
+			this.menuItemClose.Text = "&Close";
+			this.menuItemClose.Click += new System.EventHandler(this.menuItemClose_Click);
 			// 
 			// menuItem5
 			// 
 			this.menuItem5.Index = 2;
 			this.menuItem5.Text = "-";
 			// 
-			// menuItem3
+			// menuItemRecentFiles
 			// 
-			this.menuItem3.Index = 3;
-			this.menuItem3.Text = "";
+			this.menuItemRecentFiles.Index = 3;
+			this.menuItemRecentFiles.Text = "";
 			// 
-			// menuItem7
+			// menuItemRecentFilesSeparator
 			// 
-			this.menuItem7.Index = 4;
-			this.menuItem7.Text = "-";
+			this.menuItemRecentFilesSeparator.Index = 4;
+			this.menuItemRecentFilesSeparator.Text = "-";
 			// 
 			// menuItemExit
 			// 
@@ -364,7 +364,7 @@ namespace Evverio
 				recentFiles.UpdateMruList(fileName);
 				recentFiles.UpdateMenu();
 				UpdateProjectMru();
-				menuItem2.Enabled = true;
+				menuItemClose.Enabled = true;
 			}
 			catch
 			{
@@ -398,7 +398,7 @@ namespace Evverio
 				recentFiles.PromoteMruIndex(index);
 				mppView1.LoadProject(filename);
 				this.Text = "Evverio - " + filename;
-				menuItem2.Enabled = true;
+				menuItemClose.Enabled = true;
 			}
 			catch
 			{
@@ -443,13 +443,13 @@ namespace Evverio
 		{
 			if (recentFiles.MruCount > 0)
 			{
-				menuItem7.Visible = true;
-				menuItem3.Visible = true;
+				menuItemRecentFilesSeparator.Visible = true;
+				menuItemRecentFiles.Visible = true;
 			}
 			else
 			{
-				menuItem7.Visible = false;
-				menuItem3.Visible = false;
+				menuItemRecentFilesSeparator.Visible = false;
+				menuItemRecentFiles.Visible = false;
 			}
 		}
 
@@ -542,7 +542,7 @@ namespace Evverio
 		private void menuItemClose_Click(object sender, System.EventArgs e)
 		{
 			projectModel.Reset();
-			menuItem2.Enabled = false;
+			menuItemClose.Enabled = false;
 		}
 
 		private void menuItemUpdate_Click(object sender, System.EventArgs e)
@@ -578,7 +578,7 @@ namespace Evverio
 		private void MainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			HangUpInternetConnection();
-			if (menuItem2.Enabled)
+			if (menuItemClose.Enabled)
 			{
 				menuItemClose_Click(sender, e);
 			}
